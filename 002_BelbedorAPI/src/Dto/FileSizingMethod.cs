@@ -1,0 +1,22 @@
+using System.Runtime.Serialization;
+
+namespace Belbedor.API.Dto
+{
+    /// <summary>
+    /// File Sizing Method
+    /// </summary>
+	public enum FileSizingMethod
+	{
+        /// <summary>
+        /// Scale
+        /// </summary>
+        [EnumMember]
+        Scale = 1,
+
+        /// <summary>
+        /// Size
+        /// </summary>
+        [EnumMember]
+        Size = 2
+	}
+}

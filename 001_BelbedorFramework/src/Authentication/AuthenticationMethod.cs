@@ -9,6 +9,12 @@ namespace Belbedor.Framework.Authentication
         BelbeDorUser,
         ActiveDirectoryWithDomain,
         ActiveDirectoryWithoutDomain,
-        ActiveDirectoryByEmail
+        ActiveDirectoryByEmail,
+
+        // The names the API's login code uses for the same methods.
+        Built_In = BelbeDorUser,
+        Windows = ActiveDirectoryWithDomain,
+        Ldap = ActiveDirectoryWithoutDomain,
+        Generic = ActiveDirectoryByEmail
     }
 }

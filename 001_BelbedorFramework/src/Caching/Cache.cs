@@ -22,12 +22,13 @@ namespace Belbedor.Framework.Caching
         }
 
         /// <summary>
-        /// Keys are scoped by type. Example: key "user" with a type whose GUID is G gives "user|G".
+        /// Keys are scoped by type. Example: key "user" with type T gives "user|" followed by T's full name
+        /// (Mono gives every type without a Guid attribute the same empty GUID).
         /// The same key under different types does not collide.
         /// </summary>
         private string GetCacheKey(string key, Type type)
         {
-            return key + '|' + type.GUID.ToString();
+            return key + '|' + type.FullName;
         }
     }
 }

@@ -95,7 +95,7 @@ namespace Belbedor.Framework.Util
 
                     if (!string.IsNullOrEmpty(fileName))
                     {
-                        string outputPath = Path.Combine(unzipPath, fileName);
+                        string outputPath = Path.Combine(unzipPath, entry.Name);
                         using (FileStream streamWriter = File.Create(outputPath))
                         {
                             int size = 0;

@@ -322,7 +322,7 @@ namespace Belbedor.Framework.Util
             foreach (XmlNode node in nodes)
             {
                 if (node.NodeType != XmlNodeType.Text)
-                    SetAttributeValue("to_proc", true, node);
+                    SetAttributeValue("to_proc", "true", node);
             }
 
             // Now signal each node as it's done

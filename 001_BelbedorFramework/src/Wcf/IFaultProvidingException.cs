@@ -17,4 +17,11 @@ namespace Belbedor.Framework.Wcf
         /// </summary>
         T FaultDetail { get; }
     }
+
+    /// <summary>
+    /// Untyped base of IFaultProvidingException&lt;T&gt;.
+    /// </summary>
+    public interface IFaultProvidingException
+    {
+    }
 }

@@ -1,0 +1,62 @@
+using System;
+
+namespace Belbedor.Framework.Util
+{
+    /// <summary>
+    /// Formats a byte count with the "fs" format as B, kB, MB or GB. Digits after "fs" give the
+    /// decimals (default 2). Example: 1536 with "{0:fs}" gives "1.50 kB".
+    /// </summary>
+    public class FileSizeFormatProvider : IFormatProvider, ICustomFormatter
+    {
+        private const string FileSizeFormat = "fs";
+        private static readonly string[] Units = new[] { "B", "kB", "MB", "GB" };
+
+        public object GetFormat(Type formatType)
+        {
+            return formatType == typeof(ICustomFormatter) ? this : null;
+        }
+
+        public string Format(string format, object arg, IFormatProvider formatProvider)
+        {
+            if (format == null || !format.StartsWith(FileSizeFormat) || arg is string)
+            {
+                return DefaultFormat(format, arg, formatProvider);
+            }
+
+            decimal size;
+            try
+            {
+                size = Convert.ToDecimal(arg);
+            }
+            catch (InvalidCastException)
+            {
+                return DefaultFormat(format, arg, formatProvider);
+            }
+
+            int unit = 0;
+            while (Math.Abs(size) >= 1024 && unit < Units.Length - 1)
+            {
+                size /= 1024;
+                unit++;
+            }
+
+            string precision = format.Substring(FileSizeFormat.Length);
+            if (string.IsNullOrEmpty(precision))
+            {
+                precision = "2";
+            }
+
+            return String.Format("{0:N" + precision + "} {1}", size, Units[unit]);
+        }
+
+        private static string DefaultFormat(string format, object arg, IFormatProvider formatProvider)
+        {
+            var formattable = arg as IFormattable;
+            if (formattable != null)
+            {
+                return formattable.ToString(format, formatProvider);
+            }
+            return arg != null ? arg.ToString() : String.Empty;
+        }
+    }
+}

@@ -11,6 +11,12 @@ namespace Belbedor.API
         /// changes the data contract names.
         /// </summary>
         public const string DataNamespace = ServiceNamespace + "/data";
+        public const string FaultDataNamespace = DataNamespace;
+
+        //Library constants
+        public const int RootFolderId = 1;
+        public const int NoParentFolderId = 0;
+        public const int NoReleaseStateId = 0;
 
         #endregion
     }

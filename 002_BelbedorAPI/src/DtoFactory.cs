@@ -7,7 +7,6 @@ using BelbeDor.Localize;
 using BelbeDor.Publish;
 using BelbeDor.StructuredAuthoring;
 using BelbeDor.TextFragmentation;
-using BelbeDor.UserAccess;
 
 namespace Belbedor.API
 {
@@ -89,8 +88,8 @@ namespace Belbedor.API
                            ObjectId = historyItem.ObjectID,
                            ModifiedDate = historyItem.Modified,
                            ModifiedBy = historyItem.ModifiedBy,
-                           ModifiedType = historyItem.ModifiedType,
-                           XmlStatus = historyItem.ObjectXMLStatus,
+                           ModifiedType = (ObjectHistoryModifiedType) historyItem.ModifiedType,
+                           XmlStatus = (ObjectHistoryXmlStatus) historyItem.ObjectXMLStatus,
                        };
         }
 
@@ -117,7 +116,7 @@ namespace Belbedor.API
                         Value = variable.VariableValue,
                         ValueObjectId = variable.ValueObjectID,
                         StyleId = variable.Style,
-                        VariableType = variable.VariableType,
+                        VariableType = (VariableType) variable.VariableType,
                         IsVariantCriteria = variable.IsVariantCriteria,
                         IsPublishPrompt = variable.PublishPrompt,
                         Priority = variable.Priority,
@@ -198,7 +197,7 @@ namespace Belbedor.API
             var suggestion = new XtendSuggestion
             {
                 FragmentId = match.TextFragment.TextFragmentID,
-                Text = match.TextFragment.TextFragment,
+                Text = match.TextFragment.FragmentText,
                 PercentageMatch = match.PercentageMatch,
                 LocalizationIds = match.LocalizationsIds.ToArray(),
                 ReuseCount = match.ReuseCount,
@@ -265,8 +264,8 @@ namespace Belbedor.API
                         UserId = publishJob.UserID,
                         ComputerName = publishJob.ComputerName,
                         Path = publishJob.Path,
-                        Priority = publishJob.Priority,
-                        Status = publishJob.Status,
+                        Priority = (PublishPriority) publishJob.Priority,
+                        Status = (PublishStatus) publishJob.Status,
                         Message = publishJob.Message,
                         ProfileId = publishJob.ProfileID,
                         ProfileDescription = publishJob.ProfileDescription,
@@ -314,7 +313,7 @@ namespace Belbedor.API
                            Guid = CoreDataConverter.ParseCoreGuid(translationJob.GUID),
                            Description = translationJob.Description,
                            LocalizatonId = translationJob.LocalizationID,
-                           Status = translationJob.Status
+                           Status = (TranslationJobStatus) translationJob.Status
                        };
         }
 
@@ -571,9 +570,9 @@ namespace Belbedor.API
 
             structureRuleApi.StructureId = structureRule.StructureId;
             structureRuleApi.StructureRuleId = structureRule.StructureRuleId;
-            structureRuleApi.RuleType = structureRule.RuleType;
+            structureRuleApi.RuleType = (StructureRuleType) structureRule.RuleType;
             structureRuleApi.ParentRuleId = structureRule.ParentRuleId;
-            structureRuleApi.Sequence = structureRule.ValidateSequence;
+            structureRuleApi.Sequence = (StructureRuleSequence) structureRule.ValidateSequence;
             structureRuleApi.Name = structureRule.Name;
             structureRuleApi.Description = structureRule.Description;
             structureRuleApi.MinimumOccurrence = structureRule.ValidateMin;
@@ -606,7 +605,7 @@ namespace Belbedor.API
             {
                 var structureCellRuleApi = structureRuleApi as StructureTableCellRule;
                 var structureCellRule = structureRule as TableCellRule;
-                structureCellRuleApi.TableRuleType = structureCellRule.TableRuleType;
+                structureCellRuleApi.TableRuleType = (StructureTableCellRuleType) structureCellRule.TableRuleType;
                 structureCellRuleApi.MinimumRange = structureCellRule.RangeMin;
                 structureCellRuleApi.MaximumRange = structureCellRule.RangeMax;
             }
@@ -633,8 +632,8 @@ namespace Belbedor.API
                        {
                            UserId = userAccessEntry.UserId,
                            AccessTime = userAccessEntry.AccessTime,
-                           Result = userAccessEntry.Result,
-                           Application = userAccessEntry.Application,
+                           Result = (UserAccessResult) userAccessEntry.Result,
+                           Application = (BelbeDorModule) userAccessEntry.Application,
                            IpAddress = userAccessEntry.IpAddress
                        };
         }

@@ -13,7 +13,6 @@ namespace Belbedor.API
     using BelbeDor.Upgrade;
     using Belbedor.API.Security;
     using Belbedor.Framework.Logging;
-    using Belbedor.API.Server.Security;
 
     using System.Collections.Generic;
 
@@ -82,7 +81,7 @@ namespace Belbedor.API
                 // The module type is static and process-wide, so this affects every thread until
                 // the finally block sets it to vManager. It is set to vManager even if it held
                 // another value before.
-                Library.ModuleType = Enums.BelbeDorModule.vAPI;
+                Library.ModuleType = BelbeDor.Enums.BelbeDorModule.vAPI;
                 library = GetCoreLibrary(libraryConfiguration);
 
                 // We don't need R/O access.
@@ -123,7 +122,7 @@ namespace Belbedor.API
             }
             finally
             {
-                Library.ModuleType = Enums.BelbeDorModule.vManager;
+                Library.ModuleType = BelbeDor.Enums.BelbeDorModule.vManager;
                 if (library != null && library.IsLibraryOpen)
                 {
                     library.CloseLibrary(true, true);
@@ -278,7 +277,7 @@ namespace Belbedor.API
 
         public static void SetModuleType(BelbeDorModule module)
         {
-            Library.ModuleType = module;
+            Library.ModuleType = (BelbeDor.Enums.BelbeDorModule)module;
         }
 
         internal static Library GetCoreLibrary(LibraryConfigurationBase libraryConfiguration)

@@ -41,13 +41,14 @@ namespace Belbedor.API.Caching
 		}
 
 		/// <summary>
-		/// Example: key "x", alias "lib1" and type T give "x|lib1|" followed by T's GUID. A key
+		/// Example: key "x", alias "lib1" and type T give "x|lib1|" followed by T's full name (Mono
+		/// gives every type without a Guid attribute the same empty GUID). A key
 		/// that itself contains '|' can collide with another combination.
 		/// </summary>
 		private string GetCacheKey(string key, Type type)
 		{
 			UserCredentials userCredentials = _authentication.GetUserCredentials();
-			return key + KEY_SEPARATOR + userCredentials.LibraryAlias + KEY_SEPARATOR + type.GUID;
+			return key + KEY_SEPARATOR + userCredentials.LibraryAlias + KEY_SEPARATOR + type.FullName;
 		}
 	}
 }

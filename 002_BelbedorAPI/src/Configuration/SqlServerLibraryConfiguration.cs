@@ -8,7 +8,6 @@ namespace Belbedor.API.Configuration
     using System.Xml.Schema;
     using System.Xml.Serialization;
     using BelbeDor;
-    using BelbeDor.DataAccessLayer.SQL;
     using Belbedor.API.Exceptions;
 
     /// <summary>

@@ -228,14 +228,14 @@ namespace Belbedor.API.Factories
             reviewSuggestionCore.ReviewSuggestionId = reviewSuggestionDto.ReviewSuggestionId;
             reviewSuggestionCore.ReviewItemId = reviewSuggestionDto.ReviewItemId;
             reviewSuggestionCore.UserId = reviewSuggestionDto.UserId;
-            reviewSuggestionCore.SuggestionType = reviewSuggestionDto.SuggestionType;
+            reviewSuggestionCore.SuggestionType = (int) reviewSuggestionDto.SuggestionType;
             reviewSuggestionCore.SuggestionText = reviewSuggestionDto.SuggestionText;
             reviewSuggestionCore.Comment = reviewSuggestionDto.Comment;
             reviewSuggestionCore.StartOffset = reviewSuggestionDto.StartOffset;
             reviewSuggestionCore.EndOffset = reviewSuggestionDto.EndOffset;
             reviewSuggestionCore.StartDependency = reviewSuggestionDto.StartDependency;
             reviewSuggestionCore.EndDependency = reviewSuggestionDto.EndDependency;
-            reviewSuggestionCore.EditorialStatus = reviewSuggestionDto.EditorialStatus;
+            reviewSuggestionCore.EditorialStatus = (int) reviewSuggestionDto.EditorialStatus;
             reviewSuggestionCore.SyncroClock = reviewSuggestionDto.SyncroClock;
             reviewSuggestionCore.SelectedText = reviewSuggestionDto.SelectedText;
         }
@@ -248,7 +248,7 @@ namespace Belbedor.API.Factories
                 ReviewItemId = reviewSuggestionCore.ReviewItemId,
                 UserId = reviewSuggestionCore.UserId,
                 Username = reviewSuggestionCore.Username,
-                SuggestionType = reviewSuggestionCore.SuggestionType,
+                SuggestionType = (Dto.Reviewer.ReviewSuggestionType) reviewSuggestionCore.SuggestionType,
                 SuggestionText = reviewSuggestionCore.SuggestionText,
                 SuggestionDate = DateTime.SpecifyKind(reviewSuggestionCore.SuggestionDate, DateTimeKind.Utc),
                 Comment = reviewSuggestionCore.Comment,
@@ -256,7 +256,7 @@ namespace Belbedor.API.Factories
                 EndOffset = reviewSuggestionCore.EndOffset,
                 StartDependency = reviewSuggestionCore.StartDependency,
                 EndDependency = reviewSuggestionCore.EndDependency,
-                EditorialStatus = reviewSuggestionCore.EditorialStatus,
+                EditorialStatus = (Dto.Reviewer.ReviewEditorialStatus) reviewSuggestionCore.EditorialStatus,
                 SyncroClock = reviewSuggestionCore.SyncroClock,
                 AgreeCount = reviewSuggestionCore.AgreeCount,
                 DisagreeCount = reviewSuggestionCore.DisagreeCount,
@@ -283,12 +283,12 @@ namespace Belbedor.API.Factories
                 IsLeaf = coreReviewTocItem.IsLeaf,
                 MandatoryReviewers = GetBasicUsers(coreReviewTocItem.MandatoryReviewers),
                 ModifiedId = coreReviewTocItem.ModifiedId,
-                ObjectReviewState = coreReviewTocItem.ObjectReviewState,
+                ObjectReviewState = (Dto.Reviewer.ReviewState) coreReviewTocItem.ObjectReviewState,
                 OptionalReviewers = GetBasicUsers(coreReviewTocItem.OptionalReviewers),
                 ReleaseStateId = coreReviewTocItem.ReleaseStateId,
                 ReviewId = coreReviewTocItem.ReviewId,
                 ReviewStateName = coreReviewTocItem.ReviewStateName,
-                ReviewStatus = coreReviewTocItem.ReviewStatus,
+                ReviewStatus = (Dto.Reviewer.ReviewStatus) coreReviewTocItem.ReviewStatus,
                 StartDate = coreReviewTocItem.StartDate,
                 Title = coreReviewTocItem.Title
             };

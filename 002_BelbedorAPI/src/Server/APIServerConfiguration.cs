@@ -114,7 +114,7 @@ namespace Belbedor.API.Server
             XmlDocument doc = new XmlDocument();
             // No resolver, so external entities and DTDs named in the file are not fetched.
             doc.XmlResolver = null;
-            string xml = File.ReadAllText(path);
+            string xml = System.IO.File.ReadAllText(path);
             doc.LoadXml(xml);
 
             Load(doc);

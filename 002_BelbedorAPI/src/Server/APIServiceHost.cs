@@ -59,16 +59,15 @@ namespace Belbedor.API.Server
 
                     if (configuration.Endpoints[APIServerEndpointType.Json].IsEnabled)
                     {
-                        // Create a binding with the encoding and message format.
-                        CustomBinding jsonBinding = new CustomBinding();
-                        jsonBinding.Name = "JSON";
-                        jsonBinding.Elements.Add(new CrossDomainMessageEncodingBindingElement());
-
                         bool useSecureHttps = configuration.Endpoints[APIServerEndpointType.Json].IsSecure;
                         HttpTransportBindingElement httpTransport = useSecureHttps ? (HttpTransportBindingElement) new HttpsTransportBindingElement() : new HttpTransportBindingElement();
                         httpTransport.ManualAddressing = true;
                         httpTransport.MaxReceivedMessageSize = 1024*1024*1024; // 1 GB
-                        jsonBinding.Elements.Add(httpTransport);
+
+                        // Create a binding with the encoding and message format. It is built from
+                        // its elements, as Mono gives a binding filled in later no scheme.
+                        CustomBinding jsonBinding = new CustomBinding(new CrossDomainMessageEncodingBindingElement(), httpTransport);
+                        jsonBinding.Name = "JSON";
 
                         // Add a JSON endpoint.
                         ServiceEndpoint jsonEndpoint = AddServiceEndpoint(serviceAttribute.Contract, jsonBinding, "json");

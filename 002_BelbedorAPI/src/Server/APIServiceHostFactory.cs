@@ -4,8 +4,6 @@ using System.ServiceModel.Activation;
 using System.ServiceModel.Description;
 using System.Configuration;
 using Belbedor.API.Configuration;
-using Belbedor.API.Variables;
-using Belbedor.API.Util;
 using Belbedor.API.Services;
 using System.ServiceModel.Web;
 using System.ServiceModel.Channels;
@@ -14,17 +12,12 @@ using Belbedor.API;
 using Belbedor.Framework.Util;
 using System.Web;
 using BelbeDor.Common;
-using Belbedor.Framework.Endpoint;
 using Belbedor.API.Exceptions;
 using Belbedor.Framework.Logging;
-using Belbedor.Framework.Exceptions;
-using Belbedor.Framework.Endpoint.JSON;
-using Belbedor.Framework.Core;
 using Belbedor.Framework.Authentication;
 using Microsoft.Win32;
 using System.Security.Principal;
 using System.Collections.Concurrent;
-using Belbedor.API.Context;
 using Belbedor.API.Security;
 
 namespace Belbedor.API.Server

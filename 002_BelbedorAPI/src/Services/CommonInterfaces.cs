@@ -728,7 +728,7 @@ namespace Belbedor.API.Services
 		/// </summary>
 		[OperationContract]
 		[FaultContract(typeof(AuthenticationFaultDetail))]
-		IList<ReleaseState> GetAll();
+		IList<Dto.ReleaseState> GetAll();
 
 		/// <summary>
 		/// Gets the specified release state id.
@@ -737,7 +737,7 @@ namespace Belbedor.API.Services
 		[OperationContract]
 		[FaultContract(typeof(AuthenticationFaultDetail))]
 		[FaultContract(typeof(IdentifierFaultDetail))]
-		ReleaseState Get(int releaseStateId);
+		Dto.ReleaseState Get(int releaseStateId);
 
 		/// <summary>
 		/// Gets the by GUID.
@@ -746,7 +746,7 @@ namespace Belbedor.API.Services
 		[OperationContract]
 		[FaultContract(typeof(AuthenticationFaultDetail))]
 		[FaultContract(typeof(IdentifierFaultDetail))]
-		ReleaseState GetByGuid(Guid releaseStateGuid);
+		Dto.ReleaseState GetByGuid(Guid releaseStateGuid);
 
 		/// <summary>
 		/// Gets the GUID for id.

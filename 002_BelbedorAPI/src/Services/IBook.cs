@@ -17,7 +17,7 @@ namespace Belbedor.API.Services {
     [FaultContract(typeof(ObjectCreatePermissionsFaultDetail))]
     [FaultContract(typeof(AuthenticationFaultDetail))]
     [FaultContract(typeof(ReadOnlyFaultDetail))]
-    Book Create(Book book);
+    Dto.Book Create(Dto.Book book);
 
     /// <summary>
     /// IdentifierFaultDetail covers an unknown objectId, kept apart from a permissions fault on an
@@ -27,7 +27,7 @@ namespace Belbedor.API.Services {
     [FaultContract(typeof(IdentifierFaultDetail))]
     [FaultContract(typeof(PermissionsFaultDetail))]
     [FaultContract(typeof(AuthenticationFaultDetail))]
-    Book Get(int objectId);
+    Dto.Book Get(int objectId);
 
     /// <summary>
     /// Only Update declares LockFaultDetail, so a book locked elsewhere can block an update but not
@@ -39,7 +39,7 @@ namespace Belbedor.API.Services {
     [FaultContract(typeof(LockFaultDetail))]
     [FaultContract(typeof(IdentifierFaultDetail))]
     [FaultContract(typeof(PermissionsFaultDetail))]
-    void Update(Book book);
+    void Update(Dto.Book book);
 
   }
 }

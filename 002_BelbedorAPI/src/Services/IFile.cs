@@ -14,7 +14,7 @@ namespace Belbedor.API.Services {
     [FaultContract(typeof(IdentifierFaultDetail))]
     [FaultContract(typeof(PermissionsFaultDetail))]
     [FaultContract(typeof(AuthenticationFaultDetail))]
-    File Get(int fileId);
+    Dto.File Get(int fileId);
 
     /// <summary>
     /// Create faults with ObjectCreatePermissionsFaultDetail rather than PermissionsFaultDetail, so
@@ -24,7 +24,7 @@ namespace Belbedor.API.Services {
     [FaultContract(typeof(ReadOnlyFaultDetail))]
     [FaultContract(typeof(ObjectCreatePermissionsFaultDetail))]
     [FaultContract(typeof(AuthenticationFaultDetail))]
-    File Create(File file);
+    Dto.File Create(Dto.File file);
 
     [OperationContract()]
     [FaultContract(typeof(IdentifierFaultDetail))]
@@ -32,7 +32,7 @@ namespace Belbedor.API.Services {
     [FaultContract(typeof(LockFaultDetail))]
     [FaultContract(typeof(ReadOnlyFaultDetail))]
     [FaultContract(typeof(PermissionsFaultDetail))]
-    void Update(File file);
+    void Update(Dto.File file);
 
     /// <summary>
     /// Returns the file rendered into the requested output type, not the stored bytes.

@@ -30,7 +30,7 @@ namespace Belbedor.API.Services {
     [FaultContract(typeof(OperationFaultDetail))]
     [FaultContract(typeof(AuthenticationFaultDetail))]
     [FaultContract(typeof(ReadOnlyFaultDetail))]
-    Folder Create(int parentFolderId, string name);
+    Dto.Folder Create(int parentFolderId, string name);
 
     /// <summary>
     /// OperationFaultDetail lets a refused delete be told apart from a bad id or missing rights.
@@ -52,7 +52,7 @@ namespace Belbedor.API.Services {
     [FaultContract(typeof(PermissionsFaultDetail))]
     [FaultContract(typeof(ReadOnlyFaultDetail))]
     [FaultContract(typeof(AuthenticationFaultDetail))]
-    Folder EnsureExists(int parentFolderId, string name);
+    Dto.Folder EnsureExists(int parentFolderId, string name);
 
     /// <summary>
     /// Lookup within a single parent; GetByName searches without a parent and returns a list.
@@ -61,7 +61,7 @@ namespace Belbedor.API.Services {
     [FaultContract(typeof(IdentifierFaultDetail))]
     [FaultContract(typeof(AuthenticationFaultDetail))]
     [FaultContract(typeof(PermissionsFaultDetail))]
-    Folder GetByParentAndName(int parentFolderId, string name);
+    Dto.Folder GetByParentAndName(int parentFolderId, string name);
 
     /// <summary>
     /// Declares no IdentifierFaultDetail, so no match gives back a list rather than a fault.
@@ -69,13 +69,13 @@ namespace Belbedor.API.Services {
     [OperationContract()]
     [FaultContract(typeof(AuthenticationFaultDetail))]
     [FaultContract(typeof(PermissionsFaultDetail))]
-    IList<Folder> GetByName(string name);
+    IList<Dto.Folder> GetByName(string name);
 
     [OperationContract()]
     [FaultContract(typeof(PermissionsFaultDetail))]
     [FaultContract(typeof(IdentifierFaultDetail))]
     [FaultContract(typeof(AuthenticationFaultDetail))]
-    Folder Get(int folderId);
+    Dto.Folder Get(int folderId);
 
     /// <summary>
     /// Ids and guids both address folders; GetGuidForId and GetIdForGuid convert between them.
@@ -84,7 +84,7 @@ namespace Belbedor.API.Services {
     [FaultContract(typeof(AuthenticationFaultDetail))]
     [FaultContract(typeof(PermissionsFaultDetail))]
     [FaultContract(typeof(IdentifierFaultDetail))]
-    Folder GetByGuid(Guid folderGuid);
+    Dto.Folder GetByGuid(Guid folderGuid);
 
     [OperationContract()]
     [FaultContract(typeof(IdentifierFaultDetail))]
@@ -102,7 +102,7 @@ namespace Belbedor.API.Services {
     [FaultContract(typeof(AuthenticationFaultDetail))]
     [FaultContract(typeof(IdentifierFaultDetail))]
     [FaultContract(typeof(PermissionsFaultDetail))]
-    IList<Folder> GetChildren(int parentFolderId);
+    IList<Dto.Folder> GetChildren(int parentFolderId);
 
     /// <summary>
     /// Returns folder ids only; resolve each with Get to fetch the folders themselves.
@@ -129,7 +129,7 @@ namespace Belbedor.API.Services {
     [FaultContract(typeof(PermissionsFaultDetail))]
     [FaultContract(typeof(ReadOnlyFaultDetail))]
     [FaultContract(typeof(IdentifierFaultDetail))]
-    Folder Move(int folderId, int parentFolderId);
+    Dto.Folder Move(int folderId, int parentFolderId);
 
     /// <summary>
     /// Declares no OperationFaultDetail, so a name clash is not part of this contract.
@@ -139,6 +139,6 @@ namespace Belbedor.API.Services {
     [FaultContract(typeof(PermissionsFaultDetail))]
     [FaultContract(typeof(ReadOnlyFaultDetail))]
     [FaultContract(typeof(IdentifierFaultDetail))]
-    Folder Rename(int folderId, string name);
+    Dto.Folder Rename(int folderId, string name);
   }
 }

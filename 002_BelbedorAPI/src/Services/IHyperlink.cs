@@ -17,7 +17,7 @@ namespace Belbedor.API.Services {
     [FaultContract(typeof(ReadOnlyFaultDetail))]
     [FaultContract(typeof(ObjectCreatePermissionsFaultDetail))]
     [FaultContract(typeof(AuthenticationFaultDetail))]
-    Hyperlink Create(Hyperlink hyperlink);
+    Dto.Hyperlink Create(Dto.Hyperlink hyperlink);
 
     /// <summary>
     /// Unknown ids fault with IdentifierFaultDetail rather than returning null.
@@ -26,7 +26,7 @@ namespace Belbedor.API.Services {
     [FaultContract(typeof(IdentifierFaultDetail))]
     [FaultContract(typeof(PermissionsFaultDetail))]
     [FaultContract(typeof(AuthenticationFaultDetail))]
-    Hyperlink Get(int objectId);
+    Dto.Hyperlink Get(int objectId);
 
     /// <summary>
     /// The hyperlink carries its own identity; LockFaultDetail signals it is locked elsewhere.
@@ -37,7 +37,7 @@ namespace Belbedor.API.Services {
     [FaultContract(typeof(IdentifierFaultDetail))]
     [FaultContract(typeof(PermissionsFaultDetail))]
     [FaultContract(typeof(LockFaultDetail))]
-    void Update(Hyperlink hyperlink);
+    void Update(Dto.Hyperlink hyperlink);
 
   }
 }

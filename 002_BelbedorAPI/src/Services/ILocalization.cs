@@ -31,11 +31,11 @@ namespace Belbedor.API.Services {
     [OperationContract()]
     [FaultContract(typeof(IdentifierFaultDetail))]
     [FaultContract(typeof(AuthenticationFaultDetail))]
-    Localization Get(int localizationId);
+    Dto.Localization Get(int localizationId);
 
     [OperationContract()]
     [FaultContract(typeof(AuthenticationFaultDetail))]
-    IList<Localization> GetAll();
+    IList<Dto.Localization> GetAll();
 
     [OperationContract()]
     [FaultContract(typeof(AuthenticationFaultDetail))]

@@ -18,13 +18,13 @@ namespace Belbedor.API.Services
         [FaultContract(typeof(IdentifierFaultDetail))]
         [FaultContract(typeof(AuthenticationFaultDetail))]
         [FaultContract(typeof(PermissionsFaultDetail))]
-        Topic Get(Int32 topicId);
+        Dto.Topic Get(Int32 topicId);
 
         [OperationContract]
         [FaultContract(typeof(ObjectCreatePermissionsFaultDetail))]
         [FaultContract(typeof(AuthenticationFaultDetail))]
         [FaultContract(typeof(ReadOnlyFaultDetail))]
-        Topic Create(Topic topic);
+        Dto.Topic Create(Dto.Topic topic);
 
         /// <summary>
         /// Update declares a lock fault, so it can fail while another session holds the topic.
@@ -35,7 +35,7 @@ namespace Belbedor.API.Services
         [FaultContract(typeof(PermissionsFaultDetail))]
         [FaultContract(typeof(ReadOnlyFaultDetail))]
         [FaultContract(typeof(LockFaultDetail))]
-        void Update(Topic topic);
+        void Update(Dto.Topic topic);
 
         [OperationContract]
         [FaultContract(typeof(IdentifierFaultDetail))]

@@ -17,7 +17,7 @@ namespace Belbedor.API.Services
         [OperationContract]
         [FaultContract(typeof(AuthenticationFaultDetail))]
         [FaultContract(typeof(IdentifierFaultDetail))]
-        UserAccount GetUser(Int32 userId);
+        Dto.UserAccount GetUser(Int32 userId);
 
         /// <summary>
         /// An unknown name surfaces as an identifier fault, as with an unknown ID.
@@ -25,15 +25,15 @@ namespace Belbedor.API.Services
         [OperationContract]
         [FaultContract(typeof(AuthenticationFaultDetail))]
         [FaultContract(typeof(IdentifierFaultDetail))]
-        UserAccount GetUserByName(string userName);
+        Dto.UserAccount GetUserByName(string userName);
 
         [OperationContract]
         [FaultContract(typeof(AuthenticationFaultDetail))]
-        IList<UserAccount> GetUsers();
+        IList<Dto.UserAccount> GetUsers();
 
         [OperationContract]
         [FaultContract(typeof(AuthenticationFaultDetail))]
-        UserAccount CreateUser(UserAccount user);
+        Dto.UserAccount CreateUser(Dto.UserAccount user);
 
         /// <summary>
         /// Returns the account as stored, so callers should use the returned value and not the one
@@ -42,7 +42,7 @@ namespace Belbedor.API.Services
         [OperationContract]
         [FaultContract(typeof(AuthenticationFaultDetail))]
         [FaultContract(typeof(IdentifierFaultDetail))]
-        UserAccount UpdateUser(UserAccount user);
+        Dto.UserAccount UpdateUser(Dto.UserAccount user);
 
         [OperationContract]
         [FaultContract(typeof(AuthenticationFaultDetail))]
@@ -81,7 +81,7 @@ namespace Belbedor.API.Services
         [OperationContract]
         [FaultContract(typeof(AuthenticationFaultDetail))]
         [FaultContract(typeof(IdentifierFaultDetail))]
-        IList<UserAccount> GetGroupMembers(Int32 groupId);
+        IList<Dto.UserAccount> GetGroupMembers(Int32 groupId);
 
         [OperationContract]
         [FaultContract(typeof(AuthenticationFaultDetail))]

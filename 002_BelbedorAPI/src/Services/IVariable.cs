@@ -60,11 +60,11 @@ namespace Belbedor.API.Services
         [OperationContract]
         [FaultContract(typeof(IdentifierFaultDetail))]
         [FaultContract(typeof(AuthenticationFaultDetail))]
-        Variable Get(Int32 variableId);
+        Dto.Variable Get(Int32 variableId);
 
         [OperationContract]
         [FaultContract(typeof(AuthenticationFaultDetail))]
-        IList<Variable> GetAll();
+        IList<Dto.Variable> GetAll();
 
         /// <summary>
         /// Separate from GetAll; the variant lookups GetVariantByName and SearchByName with
@@ -72,7 +72,7 @@ namespace Belbedor.API.Services
         /// </summary>
         [OperationContract]
         [FaultContract(typeof(AuthenticationFaultDetail))]
-        IList<Variable> GetAllVariants();
+        IList<Dto.Variable> GetAllVariants();
 
         [OperationContract]
         [FaultContract(typeof(IdentifierFaultDetail))]
@@ -95,12 +95,12 @@ namespace Belbedor.API.Services
         [OperationContract]
         [FaultContract(typeof(IdentifierFaultDetail))]
         [FaultContract(typeof(AuthenticationFaultDetail))]
-        Variable GetByName(string name);
+        Dto.Variable GetByName(string name);
 
         [OperationContract]
         [FaultContract(typeof(IdentifierFaultDetail))]
         [FaultContract(typeof(AuthenticationFaultDetail))]
-        Variable GetVariantByName(string name);
+        Dto.Variable GetVariantByName(string name);
 
         [OperationContract]
         [FaultContract(typeof(IdentifierFaultDetail))]
@@ -116,7 +116,7 @@ namespace Belbedor.API.Services
         [FaultContract(typeof(IdentifierFaultDetail))]
         [FaultContract(typeof(AuthenticationFaultDetail))]
         [FaultContract(typeof(PermissionsFaultDetail))]
-        IList<Variable> GetVariantCriteriaToAssignForPublishing( Int32 bookId, Int32 publishProfileId );
+        IList<Dto.Variable> GetVariantCriteriaToAssignForPublishing( Int32 bookId, Int32 publishProfileId );
 
         /// <summary>
         /// Returns an ObjectBrief and declares a read-only fault.
@@ -130,7 +130,7 @@ namespace Belbedor.API.Services
 
         [OperationContract]
         [FaultContract(typeof(AuthenticationFaultDetail))]
-        IList<Variable> SearchByName(string searchName, bool isVariantsOnly);
+        IList<Dto.Variable> SearchByName(string searchName, bool isVariantsOnly);
 
         /// <summary>
         /// Takes a list of assignments, like AssignMultiple, and declares the same faults.

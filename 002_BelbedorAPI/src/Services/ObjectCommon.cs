@@ -5,13 +5,10 @@ namespace Belbedor.API.Services
     using System.Globalization;
     using System.ServiceModel;
     using BelbeDor;
-    using BelbeDor.BelbeDorException;
     using BelbeDor.Common.ASP;
     using BelbeDor.Common.Data;
     using BelbeDor.Helper.OM;
     using BelbeDor.Locks;
-    using BelbeDor.MatchingService;
-    using BelbeDor.ObjectXML;
     using TopicTextConverter.ObjectRelations;
     using Belbedor.API.Business;
     using Belbedor.API.Business.SortRelations;
@@ -21,11 +18,11 @@ namespace Belbedor.API.Services
     using Belbedor.Framework.Logging;
     using BelbeDor.XmlObjectStoreImportExport;
     using System.Xml;
-    using Belbedor.API.Authentication;
     using BelbeDor.Service;
     using System.Linq;
-    using BelbeDor.RelationsQueries;
+    using RecentlyModified = BelbeDor.RelationsQueries.RecentlyModified;
     using Microsoft.VisualBasic;
+    using BaseObject = BelbeDor.BaseObject;
 
     [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single)]
     [APIService(Address = "ObjectCommon", Contract = typeof(IObjectCommon))]

@@ -75,7 +75,7 @@ namespace Belbedor.API.Services
                     // Effective rights are the intersection: a right counts only if both the
                     // folder and the release state grant it. For example, folder rights 0b0111 and
                     // state rights 0b0101 give 0b0101.
-                    return folderRights.FolderRights & releaseStateRights.FolderRights;
+                    return (Permission)(folderRights.FolderRights & releaseStateRights.FolderRights);
                 }
             }
             catch (Exception ex)
@@ -135,7 +135,7 @@ namespace Belbedor.API.Services
             {
                 // Unlike the other lookups, a null result here is not mapped to zero; the
                 // resulting exception goes through WrapException.
-                return this.Library.CurrentUser.GetFolderRights(ref folderId).ObjectRights;
+                return (ObjectCreatePermission)this.Library.CurrentUser.GetFolderRights(ref folderId).ObjectRights;
             }
             catch (Exception ex)
             {

@@ -164,7 +164,7 @@ namespace Belbedor.API.Services
                         throw new IdentifierException(i);
                     }
 
-                    Dto.PublishType pType = publishProfile.PublishFormat;
+                    Dto.PublishType pType = (Dto.PublishType)publishProfile.PublishFormat;
                     switch (pType)
                     {
                         case Dto.PublishType.XML:
@@ -329,7 +329,7 @@ namespace Belbedor.API.Services
                     profile.PublishFormat = PublishingJobType.FASTHTMLv2MOON;
                 }
                 PublishingJobType type = profile.PublishFormat;
-                Priority pri = priority;
+                Priority pri = (Priority)priority;
                 bool now = true;
                 string queue = string.Empty;
                 int pPriority = 0;

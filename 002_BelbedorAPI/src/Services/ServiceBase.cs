@@ -23,8 +23,29 @@ namespace Belbedor.API.Services
         protected internal enum AccessType : short
         {
             Read,
-            Write
+            Write,
+            None,
+            ReadOnly,
+            AnyRead,
+            Planner,
+            Secure,
+            AnyWrite,
+            ReadWrite,
+            WriteTransactional,
+            Create,
+            User
         }
+
+        /// <summary>
+        /// The access types that change the library, refused in read-only mode.
+        /// </summary>
+        private static readonly AccessType[] WriteAccessTypes = { AccessType.Write, AccessType.AnyWrite, AccessType.ReadWrite, AccessType.WriteTransactional, AccessType.Create, AccessType.User };
+
+        /// <summary>
+        /// Review changes are logged-in writes, with or without SaaS mode; only their licensing
+        /// differs by mode.
+        /// </summary>
+        protected internal const AccessType VALIDATE_SAASMODE_ONLY = AccessType.Write;
 
         protected internal enum UserType : short
         {
@@ -51,7 +72,7 @@ namespace Belbedor.API.Services
 
         #region Properties
         
-        internal IAuthentication Authentication { get; set; }
+        internal Security.IAuthentication Authentication { get; set; }
 
         /// <summary>
         /// Determines whether the current service instance allows just read-only access to library Data.  
@@ -70,6 +91,11 @@ namespace Belbedor.API.Services
         #endregion
 
         #region Methods
+
+        protected internal void ValidateMethodCall()
+        {
+            ValidateMethodCall(AccessType.Read);
+        }
 
         protected internal void ValidateMethodCall(AccessType accessType)
         {
@@ -90,7 +116,7 @@ namespace Belbedor.API.Services
                 throw new AuthenticationException();
             }
 
-            if (accessType == AccessType.Write)
+            if (Array.IndexOf(WriteAccessTypes, accessType) >= 0)
             {
                 if (IsReadOnlyMode)
                 {

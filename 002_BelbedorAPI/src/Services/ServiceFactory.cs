@@ -11,7 +11,7 @@ namespace Belbedor.API.Services
 	/// </summary>
 	internal class ServiceFactory
 	{
-		public ServiceFactory(Authentication authentication, Cache cache, bool isReadOnlyMode)
+		public ServiceFactory(Security.IAuthentication authentication, Cache cache, bool isReadOnlyMode)
 		{
 			_authentication = authentication;
 			_cache = cache;
@@ -59,7 +59,7 @@ namespace Belbedor.API.Services
 			return _serviceInstanceCache[serviceType];
 		}
 
-		private Authentication _authentication;
+		private Security.IAuthentication _authentication;
 		private Cache _cache;
 		private bool _isReadOnlyMode;
 		private Dictionary<Type, ServiceBase> _serviceInstanceCache = new Dictionary<Type, ServiceBase>();

@@ -8,8 +8,8 @@ using BelbeDor;
 using BelbeDor.Common.Data;
 using BelbeDor.StructuredAuthoring;
 using BelbeDor.TextFragmentation;
-using BelbeDor.FastUpdate.Common;
 using System.ServiceModel;
+using BaseObject = BelbeDor.BaseObject;
 
 namespace Belbedor.API.Services
 {
@@ -83,7 +83,7 @@ namespace Belbedor.API.Services
 				{
 					throw new IdentifierException(structureTemplateId);
 				}
-				return structureValidity;
+				return (StructureValidity)structureValidity;
 			}
 			catch (Exception ex) 
 			{
@@ -117,7 +117,7 @@ namespace Belbedor.API.Services
 				{
 					throw new IdentifierException(structureTemplateId);
 				}
-				return structureValidity;
+				return (StructureValidity)structureValidity;
 			}
 			catch (Exception ex) 
 			{
@@ -206,7 +206,7 @@ namespace Belbedor.API.Services
 						// BasedOn is changed only on the opened object to run validation; it is
 						// not committed here.
 						baseObject.BasedOn = structureTemplateId;
-						validity = baseObject.ValidateStructure();
+						validity = (StructureValidity)baseObject.ValidateStructure();
 					}
 				} 
 				else

@@ -11,7 +11,6 @@ using Belbedor.Framework.Logging;
 
 using BelbeDor;
 
-using BelbeDor.Style;
 namespace Belbedor.API.Services
 {
     using System;
@@ -27,8 +26,7 @@ using System.Text;
 
     using BelbeDor;
 
-    using BelbeDor.Style;
-
+    
     /// <summary>
     /// A single instance serves every call, so per-call state must not be kept in fields.
     /// </summary>

@@ -12,7 +12,6 @@ namespace Belbedor.API.Services
     using Belbedor.API.Server;
 
     using BelbeDor.Common.Data;
-    using Belbedor.API.Server.Security;
     using Belbedor.Framework.Logging;
     using UserAccess = Belbedor.API.Dto.UserAccess;
 

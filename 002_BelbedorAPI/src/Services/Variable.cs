@@ -149,7 +149,7 @@ namespace Belbedor.API.Services
                     {
                         variants.Add(DtoFactory.CreateVariable(_variable));
                     }
-                    Cache.UserCache.SetValue<List<Belbedor.API.Dto.Variable>>(VARIANTS_ALL, typeof(Variable), (List<Belbedor.API.Dto.Variable>)variants);
+                    Cache.UserCache.SetValue(VARIANTS_ALL, typeof(Variable), (List<Belbedor.API.Dto.Variable>)variants);
                 }
                 return variants;
             }

@@ -1,14 +1,9 @@
 using Belbedor.API.Caching;
 using Belbedor.API.Dto;
-using Belbedor.API.Dto.Query;
 using Belbedor.API.Exceptions;
-using Belbedor.API.Interfaces;
 using Belbedor.API.Security;
 using Belbedor.API.Server;
 using Belbedor.Framework.Logging;
-using BelbeDor.Common;
-using BelbeDor.CoreLib;
-using BelbeDor.DataAccessLayer;
 using BelbeDor.TextFragmentation;
 using BelbeDor.TopicTextConverter;
 using System;
@@ -336,7 +331,7 @@ namespace Belbedor.API.Services
             fragmentSearch.RelevanceFuzzyWeighting = xtendSettings.RelevanceFuzzyWeighting;
             fragmentSearch.CurrentObjectID = topicId;
             fragmentSearch.SkipAllInCurrentObject = true;
-            fragmentSearch.SearchText = textFragment.TextFragment;
+            fragmentSearch.SearchText = textFragment.FragmentText;
             fragmentMatches = fragmentSearch.Search();
             return fragmentMatches;
         }

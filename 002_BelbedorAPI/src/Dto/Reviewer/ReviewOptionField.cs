@@ -9,6 +9,7 @@ namespace Belbedor.API.Dto.Reviewer
     [DataContractAttribute]
     public enum ReviewOptionField
     {
+        None = 0,
         [EnumMember]
         InsertionClass = 5,
         [EnumMember]

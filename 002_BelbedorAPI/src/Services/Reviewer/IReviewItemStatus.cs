@@ -10,13 +10,13 @@ namespace Belbedor.API.Services.Reviewer
     public interface IReviewItemStatus
     {
         [OperationContract]
-        ReviewItemStatus Get(int reviewItemStatusId);
+        Dto.Reviewer.ReviewItemStatus Get(int reviewItemStatusId);
 
         [OperationContract]
-        ReviewItemStatus Create(ReviewItemStatus reviewItemStatus);
+        Dto.Reviewer.ReviewItemStatus Create(Dto.Reviewer.ReviewItemStatus reviewItemStatus);
 
         [OperationContract]
-        ReviewItemStatus Update(ReviewItemStatus reviewItemStatus);
+        Dto.Reviewer.ReviewItemStatus Update(Dto.Reviewer.ReviewItemStatus reviewItemStatus);
 
         [OperationContract]
         ReviewItemDetails MarkComplete(Dto.Reviewer.ReviewItem reviewItem);

@@ -7,24 +7,24 @@ namespace Belbedor.API.Services.Reviewer
     public interface IReviewOptions
     {
         [OperationContract]
-        ReviewOptions Get();
+        Dto.Reviewer.ReviewOptions Get();
 
         /// <summary>
         /// Reads options for one user, while Get takes no user argument.
         /// </summary>
         [OperationContract]
-        ReviewOptions GetUser(int userId);
+        Dto.Reviewer.ReviewOptions GetUser(int userId);
 
         /// <summary>
         /// Looks up a library by alias string for a given user.
         /// </summary>
         [OperationContract]
-        ReviewOptions GetLibraryOptionsFromAlias(int userId, string libraryAlias);
+        Dto.Reviewer.ReviewOptions GetLibraryOptionsFromAlias(int userId, string libraryAlias);
 
         [OperationContract]
-        void Create(ReviewOptions reviewOptions);
+        void Create(Dto.Reviewer.ReviewOptions reviewOptions);
 
         [OperationContract]
-        void Update(ReviewOptions reviewOptions);
+        void Update(Dto.Reviewer.ReviewOptions reviewOptions);
     }
 }

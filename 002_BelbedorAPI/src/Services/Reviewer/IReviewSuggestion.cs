@@ -11,16 +11,16 @@ namespace Belbedor.API.Services.Reviewer
     public interface IReviewSuggestion
     {
         [OperationContract]
-        ReviewSuggestion Get(int reviewSuggestionId);
+        Dto.Reviewer.ReviewSuggestion Get(int reviewSuggestionId);
 
         [OperationContract]
-        ReviewSuggestionResponse Create(ReviewSuggestion reviewSuggestion);
+        ReviewSuggestionResponse Create(Dto.Reviewer.ReviewSuggestion reviewSuggestion);
 
         [OperationContract]
-        ReviewSuggestion Update(ReviewSuggestion reviewSuggestion);
+        Dto.Reviewer.ReviewSuggestion Update(Dto.Reviewer.ReviewSuggestion reviewSuggestion);
 
         [OperationContract]
-        List<ReviewSuggestion> GetByReviewItem(int reviewItemId);
+        List<Dto.Reviewer.ReviewSuggestion> GetByReviewItem(int reviewItemId);
 
         /// <summary>
         /// Counts suggestions of one type, scoped by both the review item and a suggestion ID.

@@ -15,9 +15,15 @@ using Belbedor.API.Dto;
 using BelbeDor.Enums;
 using Reviewer_Review = BelbeDor.Reviewer.Review;
 using ReviewParticipantType = BelbeDor.Enums.ReviewParticipantType;
+using ReviewTocItem = Belbedor.API.Dto.Reviewer.ReviewTocItem;
+using BasicUser = Belbedor.API.Dto.BasicUser;
+using ReviewStatus = BelbeDor.Enums.ReviewStatus;
+using BaseObject = BelbeDor.BaseObject;
 
 namespace Belbedor.API.Services.Reviewer
 {
+	using UserAccount = BelbeDor.UserAccount;
+
 	/// <summary>
 	/// Implements the <see cref="IReview" /> interface for processing Reviews and provides additional methods for interacting with the Service.
 	/// </summary>
@@ -712,7 +718,7 @@ namespace Belbedor.API.Services.Reviewer
 
 		private bool CanBeDeleted( Reviewer_Review review )
 		{
-			var reviewSuggestions = new ReviewSuggestion( Library );
+			var reviewSuggestions = new BelbeDor.Reviewer.ReviewSuggestion( Library );
 			int suggestions = reviewSuggestions.GetSuggestionCountForReview( review.ReviewId );
 
 			if ( suggestions > 0 )

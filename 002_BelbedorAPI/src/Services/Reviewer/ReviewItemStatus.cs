@@ -5,13 +5,14 @@ using System.ServiceModel;
 using Belbedor.API.Factories;
 using Belbedor.API.Server;
 using Belbedor.API.Services.Reviewer;
-using Dto = Belbedor.API.Dto.Reviewer;
 
 using BelbeDor;
 
 #endregion
 namespace Belbedor.API.Services.Reviewer
 {
+    using Dto = Belbedor.API.Dto.Reviewer;
+
     /// <summary>
     /// Methods for accessing Reviewer ReviewItemStatus data
     /// </summary>

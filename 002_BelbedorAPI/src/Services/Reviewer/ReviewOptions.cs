@@ -9,6 +9,8 @@ using Belbedor.API.Server;
 
 namespace Belbedor.API.Services.Reviewer
 {
+    using UserAccount = BelbeDor.UserAccount;
+
     [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single)]
     [APIService(Address = "ReviewOptions", Contract = typeof(IReviewOptions))]
     public class ReviewOptions : ServiceBase, IReviewOptions
@@ -43,7 +45,7 @@ namespace Belbedor.API.Services.Reviewer
         private Dto.Reviewer.ReviewOptions Get(int userId)
         {
             WebUserOptions reviewOptions = new WebUserOptions(Library);
-            reviewOptions.LoadByUserIdAndApplication(userId, Enums.WebApplication.webReviewer);
+            reviewOptions.LoadByUserIdAndApplication(userId, BelbeDor.Enums.WebApplication.webReviewer);
 
             UserAccount userAccount = new UserAccount(Library);
             userAccount.Load(userId);
@@ -80,7 +82,7 @@ namespace Belbedor.API.Services.Reviewer
             if (configuration is SqlServerLibraryConfiguration)
             {
                 SqlServerLibraryConfiguration sqlConfiguration = configuration as SqlServerLibraryConfiguration;
-                new_library.DatabaseType = Data.DatabaseType.dbSQLServer;
+                new_library.DatabaseType = BelbeDor.Data.DatabaseType.SQL;
 
                 new_library.SQLDatabase = sqlConfiguration.Database;
                 new_library.SQLServer = sqlConfiguration.Server;
@@ -124,7 +126,7 @@ namespace Belbedor.API.Services.Reviewer
             int userId = Library.CurrentUser.UserID;
 
             WebUserOptions existingOptions = new WebUserOptions(Library);
-            existingOptions.LoadByUserIdAndApplication(userId, Enums.WebApplication.webReviewer);
+            existingOptions.LoadByUserIdAndApplication(userId, BelbeDor.Enums.WebApplication.webReviewer);
 
             UpdateUserAccount(reviewOptions);
 
@@ -151,7 +153,7 @@ namespace Belbedor.API.Services.Reviewer
         {
             ValidateMethodCall(AccessType.Write);
 
-            WebUserOption newOption = new WebUserOption(Library) { OptionName = reviewOptionName, OptionValue = reviewOptionValue, Application = Enums.WebApplication.webReviewer };
+            WebUserOption newOption = new WebUserOption(Library) { OptionName = reviewOptionName, OptionValue = reviewOptionValue, Application = BelbeDor.Enums.WebApplication.webReviewer };
             newOption.Commit();
         }
 

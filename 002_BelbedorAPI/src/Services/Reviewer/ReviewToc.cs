@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.ServiceModel;
-using Dto = Belbedor.API.Dto.Reviewer;
 
 using Belbedor.API.Factories;
 using Belbedor.API.Server;
 using Belbedor.API.Dto.Reviewer;
-using BelbeDor.Common.Exceptions;
 
 using BelbeDor;
 using BelbeDor.Reviewer;
@@ -14,6 +12,8 @@ using Belbedor.API.Dto;
 
 namespace Belbedor.API.Services.Reviewer
 {
+    using Dto = Belbedor.API.Dto.Reviewer;
+
     /// <summary>
     /// Methods for accessing a reviewers TOC for a specific review
     /// </summary>
@@ -78,7 +78,7 @@ namespace Belbedor.API.Services.Reviewer
                         dtoTocItem.IsLeaf = false;
                         // This assigns the core status straight to the DTO status, so the two
                         // enums must stay compatible.
-                        dtoTocItem.ReviewStatus = coreReview.Status;
+                        dtoTocItem.ReviewStatus = (Dto.ReviewStatus)coreReview.Status;
                     }
                     dtoTocItem.IconCls = "icon-book";
 
@@ -89,13 +89,13 @@ namespace Belbedor.API.Services.Reviewer
                     var reviewParticipants = new ReviewParticipants(Library);
                     reviewParticipants.LoadForReview(coreReview.ReviewId);
 
-                    var mandatoryRvwr = new List<Dto.BasicUser>();
-                    var optionalRvwr = new List<Dto.BasicUser>();
-                    var authEditor = new List<Dto.BasicUser>();
+                    var mandatoryRvwr = new List<Belbedor.API.Dto.BasicUser>();
+                    var optionalRvwr = new List<Belbedor.API.Dto.BasicUser>();
+                    var authEditor = new List<Belbedor.API.Dto.BasicUser>();
 
                     foreach (var reviewParticipant in reviewParticipants)
                     {
-                        var basicUser = new Dto.BasicUser();
+                        var basicUser = new Belbedor.API.Dto.BasicUser();
                         basicUser.Id = reviewParticipant.UserId;
                         basicUser.Name = reviewParticipant.Username;
 
@@ -103,13 +103,13 @@ namespace Belbedor.API.Services.Reviewer
                         // none of the lists.
                         switch (reviewParticipant.ParticipantType)
                         {
-                            case BelbeDor.Enums.ReviewParticipantType.MandatoryReviewer:
+                            case BelbeDor.Enums.ReviewParticipantType.mandatory:
                                 mandatoryRvwr.Add(basicUser);
                                 break;
-                            case BelbeDor.Enums.ReviewParticipantType.OptionalReviewer:
+                            case BelbeDor.Enums.ReviewParticipantType.optional:
                                 optionalRvwr.Add(basicUser);
                                 break;
-                            case BelbeDor.Enums.ReviewParticipantType.Editor:
+                            case BelbeDor.Enums.ReviewParticipantType.editor:
                                 authEditor.Add(basicUser);
                                 break;
                         }

@@ -15,6 +15,8 @@ namespace Belbedor.API.Host
     /// </summary>
     internal static class Program
     {
+        private const int MinimumPoolThreads = 200;
+
         private static int Main(string[] args)
         {
             if (args.Length != 1)
@@ -22,6 +24,10 @@ namespace Belbedor.API.Host
                 Console.Error.WriteLine("Usage: Belbedor.API.Host.exe <APIServerConfig.xml>");
                 return 2;
             }
+
+            // Mono's WCF keeps pool threads waiting in each host's listeners; with the pool's
+            // default minimum, the requests of two dozen hosts wait for threads that come slowly.
+            ThreadPool.SetMinThreads(MinimumPoolThreads, MinimumPoolThreads);
 
             ServerApplicationContext context = ServerApplicationContext.Load(args[0]);
             var hosts = new List<ServiceHost>();

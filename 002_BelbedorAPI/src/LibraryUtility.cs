@@ -85,7 +85,7 @@ namespace Belbedor.API
                 library = GetCoreLibrary(libraryConfiguration);
 
                 // We don't need R/O access.
-                var isReadOnly = true;
+                var isReadOnly = false;
 
                 var opened = library.OpenLibrary(ref isReadOnly);
                 if (!opened)

@@ -168,6 +168,8 @@ namespace BelbeDor.Progress
 
 namespace BelbeDor.Upgrade
 {
+    using System;
+
     public class Upgrader
     {
         private readonly Library _library;
@@ -180,10 +182,15 @@ namespace BelbeDor.Upgrade
         }
 
         /// <summary>
-        /// Marks the library as being of the newest version; true when it was older.
+        /// Marks the library as being of the newest version; true when it was older. A library
+        /// opened read-only cannot be upgraded.
         /// </summary>
         public bool UpgradeToLatestVersion()
         {
+            if (_library.IsReadOnly)
+            {
+                throw new InvalidOperationException("The library is open read-only.");
+            }
             Store store = _library.Store;
             if (store.Version == Library.CurrentVersion)
             {

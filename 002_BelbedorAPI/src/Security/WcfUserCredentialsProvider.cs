@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Net;
 using System.ServiceModel;
-using System.ServiceModel.Channels;
+using System.ServiceModel.Web;
 using Belbedor.Framework.Wcf.Cookies;
 
 namespace Belbedor.API.Security
@@ -88,13 +88,7 @@ namespace Belbedor.API.Security
             {
                 cookie += "; expires=" + expires.Value.ToString("R");
             }
-            object property;
-            if (!context.OutgoingMessageProperties.TryGetValue(HttpResponseMessageProperty.Name, out property))
-            {
-                property = new HttpResponseMessageProperty();
-                context.OutgoingMessageProperties[HttpResponseMessageProperty.Name] = property;
-            }
-            ((HttpResponseMessageProperty)property).Headers[HttpResponseHeader.SetCookie] = cookie;
+            WebOperationContext.Current.OutgoingResponse.Headers[HttpResponseHeader.SetCookie] = cookie;
         }
 
         /// <summary>

@@ -1,0 +1,125 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Text;
+using Belbedor.API.Configuration;
+using Belbedor.API.Security;
+using Belbedor.API.Server;
+using Microsoft.VisualStudio.TestTools.UnitTesting;
+
+namespace Belbedor.Tests.Api
+{
+    [TestClass]
+    public class ServerTests
+    {
+        private const string TokenKey = "test-token-key";
+
+        private static string WriteConfiguration(SampleLibrary library, int port)
+        {
+            string path = Path.Combine(library.Folder, "APIServerConfig.xml");
+            System.IO.File.WriteAllText(path, string.Format(
+                "<APIServerConfig Version=\"1.0\"><Libraries><Library Alias=\"Sample\" Type=\"Jet\" Path=\"{0}\" /></Libraries>" +
+                "<TokenEncryption Key=\"{1}\" /><Endpoints BaseAddressHTTP=\"http://127.0.0.1:{2}/\">" +
+                "<Endpoint Type=\"JSON\" Enabled=\"true\" /><Endpoint Type=\"SOAP\" Enabled=\"false\" /><Endpoint Type=\"ASP\" Enabled=\"false\" /><Endpoint Type=\"TCP\" Enabled=\"false\" />" +
+                "</Endpoints><UserAccessLimiter MaxFailedAttempts=\"3\" /></APIServerConfig>", library.FilePath, TokenKey, port));
+            return path;
+        }
+
+        [TestMethod]
+        public void TheServerConfigurationLoadsAndSaves()
+        {
+            using (var library = new SampleLibrary())
+            {
+                string path = WriteConfiguration(library, 8799);
+                var configuration = new APIServerConfiguration(path);
+
+                Assert.AreEqual(TokenKey, configuration.TokenEncryptionKey);
+                Assert.AreEqual(new Uri("http://127.0.0.1:8799/"), configuration.HttpBaseAddress);
+                Assert.IsTrue(configuration.Endpoints[APIServerEndpointType.Json].IsEnabled);
+                Assert.IsFalse(configuration.Endpoints[APIServerEndpointType.Tcp].IsEnabled);
+                Assert.AreEqual(library.FilePath, ((JetLibraryConfiguration)configuration.Libraries["Sample"]).Path);
+                Assert.AreEqual(3, configuration.UserAccessLimiter.MaxFailedAttempts);
+
+                configuration.Endpoints[APIServerEndpointType.Tcp].IsEnabled = true;
+                configuration.Libraries.Add(new JetLibraryConfiguration("Second", "second.xml"));
+                configuration.Save(path);
+                var reloaded = new APIServerConfiguration(path);
+
+                Assert.IsTrue(reloaded.Endpoints[APIServerEndpointType.Tcp].IsEnabled);
+                Assert.AreEqual(2, reloaded.Libraries.Count);
+                Assert.AreEqual(3, reloaded.UserAccessLimiter.MaxFailedAttempts);
+            }
+        }
+
+        [TestMethod]
+        public void TheStartedServerAnswersJsonCallsOfATokensUser()
+        {
+            using (var library = new SampleLibrary())
+            {
+                var listener = new TcpListener(IPAddress.Loopback, 0);
+                listener.Start();
+                int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+                listener.Stop();
+                string configuration = WriteConfiguration(library, port);
+                var start = new ProcessStartInfo("mono", "Belbedor.API.Host.exe \"" + configuration + "\"")
+                {
+                    WorkingDirectory = AppDomain.CurrentDomain.BaseDirectory,
+                    UseShellExecute = false,
+                    RedirectStandardInput = true,
+                    RedirectStandardOutput = true
+                };
+                using (Process server = Process.Start(start))
+                using (var client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) })
+                {
+                    try
+                    {
+                        var endpoints = new List<string>();
+                        string line;
+                        while ((line = server.StandardOutput.ReadLine()) != null && !line.StartsWith("Listening"))
+                        {
+                            endpoints.Add(line);
+                        }
+                        string baseAddress = "http://127.0.0.1:" + port + "/";
+                        CollectionAssert.Contains(endpoints, "JSON " + baseAddress + "Authentication/json");
+                        CollectionAssert.Contains(endpoints, "JSON " + baseAddress + "Topic/json");
+
+                        string token = new UserCredentials("Sample", "admin", "admin").GetAuthToken(TokenKey);
+                        Func<string, string, HttpResponseMessage> post = (operation, sentToken) =>
+                        {
+                            var request = new HttpRequestMessage(HttpMethod.Post, baseAddress + operation) { Content = new StringContent("{}", Encoding.UTF8, "application/json") };
+                            if (sentToken != null)
+                            {
+                                request.Headers.Add(WcfUserCredentialsProvider.TokenName, sentToken);
+                            }
+                            return client.SendAsync(request).Result;
+                        };
+
+                        Assert.AreEqual("{\"IsLoggedInResult\":false}", post("Authentication/json/IsLoggedIn", null).Content.ReadAsStringAsync().Result);
+                        HttpResponseMessage refused = post("Library/json/GetInformation", null);
+                        Assert.AreEqual(HttpStatusCode.Unauthorized, refused.StatusCode);
+                        StringAssert.Contains(refused.Content.ReadAsStringAsync().Result, "\"Type\":\"AuthenticationException\"");
+
+                        Assert.AreEqual("{\"IsLoggedInResult\":true}", post("Authentication/json/IsLoggedIn", token).Content.ReadAsStringAsync().Result);
+                        StringAssert.Contains(post("Library/json/GetInformation", token).Content.ReadAsStringAsync().Result, "\"Title\":\"Sample library\"");
+                        HttpResponseMessage logout = post("Authentication/json/Logout", token);
+                        Assert.AreEqual(HttpStatusCode.OK, logout.StatusCode);
+                        StringAssert.Contains(string.Join(";", logout.Headers.GetValues("Set-Cookie")), WcfUserCredentialsProvider.TokenName + "=;");
+                    }
+                    finally
+                    {
+                        server.StandardInput.Close();
+                        if (!server.WaitForExit(10000))
+                        {
+                            server.Kill();
+                        }
+                    }
+                }
+            }
+        }
+    }
+}

@@ -5,6 +5,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using NLog;
+using LogLevel = NLog.LogLevel;
 
 namespace SyncHeadings
 {
@@ -130,6 +131,7 @@ namespace SyncHeadings
                     ObjectRefreshArgs objectArgs = new ObjectRefreshArgs();
                     objectArgs.ObjectID = objectId;
                     objectArgs.Reason = reason;
+                    pluginProxy.RefreshObject(objectArgs);
 
                     logger.WriteInfo(LogEventType.OperationSuccess, args.Username, objectId, string.Empty);
 

@@ -5,6 +5,7 @@ using Belbedor.API.Services;
 using Belbedor.API.Dto;
 using BelbedorExtensibility;
 using NLog;
+using LogLevel = NLog.LogLevel;
 using PluginLogger;
 using Belbedor.API.Configuration;
 
@@ -151,7 +152,7 @@ namespace SyncHeadings
                 // throw, which is logged and rethrown.
                 LoginResponse loginResponse = authService.Login(libraryConfigList[0].Alias, aitArgs.Username, aitArgs.Password);
 
-                if (loginResponse.Result == LoginResult.Successful)
+                if (loginResponse.Result == LoginResult.Success)
                 {
                     logger.WriteLoginSuccess(aitArgs.Username, databaseName);
                 }
@@ -184,7 +185,7 @@ namespace SyncHeadings
             if (isLoggedIn == false)
             {
                 LoginResult loginResult = this.LoginToLibrary();
-                if (loginResult == LoginResult.Successful)
+                if (loginResult == LoginResult.Success)
                     isLoggedIn = true;
             }
 

@@ -360,6 +360,9 @@ namespace SyncHeadings
             // Cancel the operation if it's running, otherwise close the form
             if (this.bw.IsBusy)
             {
+                // The button's own DialogResult would close the dialog now; it closes when the
+                // worker has stopped.
+                this.DialogResult = DialogResult.None;
                 this.bw.CancelAsync();
             }
             else
@@ -461,7 +464,7 @@ namespace SyncHeadings
             HeadingType headings = (HeadingType)parameters[1];
             bool chkOverwrite = (bool)parameters[2];
 
-            SyncHeadings sync = new SyncHeadings(args, chkOverwrite);
+            SyncHeadings sync = new SyncHeadings(args, true);
 
             for (int i = 0; i < args.SelectedObjectIDs.Count; i++)
             {

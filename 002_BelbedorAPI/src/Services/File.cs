@@ -322,7 +322,7 @@ namespace Belbedor.API.Services
                     }
                     break;
                 case Belbedor.API.Dto.OutputType.Help:
-                    switch ((aitHelpFileType)file.HTMLFileType)
+                    switch ((aitHelpFileType)file.HelpFileType)
                     {
                         case aitHelpFileType.hftAutoDetect: case aitHelpFileType.hftLinked:
                             fct = FileContentType.LinkedPath;

@@ -205,7 +205,7 @@ namespace Belbedor.API.Services
             ValidateMethodCall(AccessType.None);  
             try
             {
-                  var defaultValue = -1;
+                  var defaultValue = 0;
                 var objectId = this.Library.GetObjectIDFromGUID(CoreDataConverter.GetCoreGuid(objectGuid), defaultValue);
                 
                 if (objectId == 0)

@@ -24,23 +24,23 @@ namespace Belbedor.API.Business.SortRelations
             switch (_field)
             {
                 case RelationSortField.Description:
-                    return y.Description.CompareTo(x.Description);
+                    return x.Description.CompareTo(y.Description);
                 case RelationSortField.ObjectId:
-                    return y.ObjectID.CompareTo(x.ObjectID);
+                    return x.ObjectID.CompareTo(y.ObjectID);
                 case RelationSortField.ObjectType:
-                    return y.ObjectType.CompareTo(x.ObjectType);
+                    return x.ObjectType.CompareTo(y.ObjectType);
                 case RelationSortField.ObjectKey:
-                    return y.ObjectKey.CompareTo(x.ObjectKey);
+                    return x.ObjectKey.CompareTo(y.ObjectKey);
                 case RelationSortField.Version:
-                    return y.Version.CompareTo(x.Version);
+                    return x.Version.CompareTo(y.Version);
                 case RelationSortField.Modified:
-                    return y.Modified.CompareTo(x.Modified);
+                    return x.Modified.CompareTo(y.Modified);
                 case RelationSortField.ModifiedBy:
-                    return y.ModifiedBy.CompareTo(x.ModifiedBy);
+                    return x.ModifiedBy.CompareTo(y.ModifiedBy);
                 case RelationSortField.BasedOnText:
-                    return y.BasedOnText.CompareTo(x.BasedOnText);
+                    return x.BasedOnText.CompareTo(y.BasedOnText);
                 case RelationSortField.BasedOnId:
-                    return y.BasedOnID.CompareTo(x.BasedOnID);
+                    return x.BasedOnID.CompareTo(y.BasedOnID);
                 case RelationSortField.ReleaseStateName:
                     string xState = string.Empty;
                     string yState = string.Empty;
@@ -48,9 +48,9 @@ namespace Belbedor.API.Business.SortRelations
                         yState = y.Library.ReleaseStates[y.StateID].State;
                     if (x.StateID != 0)
                         xState = x.Library.ReleaseStates[x.StateID].State;
-                    return yState.CompareTo(xState);
+                    return xState.CompareTo(yState);
                 case RelationSortField.StructureIsValid:
-                    return y.StructureIsValid.CompareTo(x.StructureIsValid);
+                    return x.StructureIsValid.CompareTo(y.StructureIsValid);
                 default:
                     throw new InvalidOperationException("Field must be assigned.");
             }

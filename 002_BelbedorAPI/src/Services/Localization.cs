@@ -151,7 +151,7 @@ using System.ServiceModel;
 
         public string ExportTranslationJob(int translationJobId)
         {
-            this.ValidateMethodCall(AccessType.Read);
+            this.ValidateMethodCall(AccessType.Write);
             try
             {
                 BelbeDor.Localize.TranslationJob tj = new BelbeDor.Localize.TranslationJob(Library);

@@ -363,12 +363,6 @@ namespace Belbedor.API.Services
                 var coreUser = new BelbeDor.UserAccount(this.Library);
                 CoreObjectFactory.SetUserAccountProperties(coreUser, user, true);
 
-                // Convert booleans to inherited
-                coreUser.Supervisor = user.IsSupervisor ? GlobalConstants.InheritBoolean.True : GlobalConstants.InheritBoolean.False;
-                coreUser.Author = user.IsAuthor ? GlobalConstants.InheritBoolean.True : GlobalConstants.InheritBoolean.False;
-                coreUser.Localizer = user.IsLocalizer ? GlobalConstants.InheritBoolean.True : GlobalConstants.InheritBoolean.False;
-                coreUser.Reviewer = user.IsReviewer ? GlobalConstants.InheritBoolean.True : GlobalConstants.InheritBoolean.False;
-
                 coreUser.Commit();
 
                 return DtoFactory.CreateUser(coreUser);
@@ -401,12 +395,6 @@ namespace Belbedor.API.Services
                 }
 
                 CoreObjectFactory.SetUserAccountProperties(coreUser, user, false);
-
-                // Convert booleans to inherited
-                coreUser.Supervisor = user.IsSupervisor ? GlobalConstants.InheritBoolean.True : GlobalConstants.InheritBoolean.False;
-                coreUser.Author = user.IsAuthor ? GlobalConstants.InheritBoolean.True : GlobalConstants.InheritBoolean.False;
-                coreUser.Localizer = user.IsLocalizer ? GlobalConstants.InheritBoolean.True : GlobalConstants.InheritBoolean.False;
-                coreUser.Reviewer = user.IsReviewer ? GlobalConstants.InheritBoolean.True : GlobalConstants.InheritBoolean.False;
 
                 coreUser.Commit();
 

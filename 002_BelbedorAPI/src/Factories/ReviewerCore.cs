@@ -47,6 +47,7 @@ namespace Belbedor.API.Factories
                 ReviewId = reviewCore.ReviewId,
                 BookId = reviewCore.BookId,
                 BookName = reviewCore.BookName,
+                Status = (Dto.Reviewer.ReviewStatus)reviewCore.Status,
                 Assignments = GetReviewAssignments(assignments),
                 ReviewStateId = reviewCore.ReviewStateId,
                 ReviewStateText = reviewCore.ReviewStateText,

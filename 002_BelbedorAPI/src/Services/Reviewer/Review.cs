@@ -289,8 +289,8 @@ namespace Belbedor.API.Services.Reviewer
 
 
 			ReviewerLicensing reviewLicensing = null;
-			IdentityConfiguration config = ServerApplicationContext.Instance.Configuration.Identity;
-			if ( Library.LibraryOptions.SaasEnabled && config.Impersonate )
+			IdentityConfiguration config = Library.LibraryOptions.SaasEnabled ? ServerApplicationContext.Instance.Configuration.Identity : null;
+			if ( config != null && config.Impersonate )
 			{
 				var userCredentials = new ImpersonateUser( config.DomainName, config.UserName, config.Password );
 				reviewLicensing = new ReviewerLicensing( Library, userCredentials );

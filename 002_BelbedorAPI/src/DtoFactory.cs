@@ -55,10 +55,6 @@ namespace Belbedor.API
                        };
         }
 
-        /// <summary>
-        /// A Relation carries no variant parent, so VariantParentId keeps its default in briefs
-        /// built by this overload.
-        /// </summary>
         public static ObjectBrief CreateObjectBrief(Relation relation)
         {
             return new ObjectBrief
@@ -66,6 +62,7 @@ namespace Belbedor.API
                            ObjectType =
                                (ObjectType) ObjectTypes.ObjectTypeIndexFromType(relation.ObjectType),
                            ObjectId = relation.ObjectID,
+                           VariantParentId = relation.VariantParentID,
                            Description = relation.Description,
                            BasedOnId = relation.BasedOnID,
                            BasedOnDescription = relation.BasedOnText,

@@ -5,48 +5,37 @@ using Belbedor.Framework.Caching;
 namespace Belbedor.API.Caching
 {
 	/// <summary>
-	/// Cache that keeps a separate entry per user of each library. The key includes the caller's
-	/// library alias and user name, so two users never share an entry for the same key and type.
+	/// Cache that keeps a separate entry per user of each library: the library cache, with the
+	/// caller's domain and user name added to the key. Example: key "x" for user "anna" is kept
+	/// as the library cache's key "x|\anna".
 	/// </summary>
 	internal class UserCache : ICache
 	{
 		private const char KEY_SEPARATOR = '|';
 
 		private IAuthentication _authentication;
-		private ICacheStorage _cacheStorage;
+		private LibraryCache _libraryCache;
 
 		internal UserCache(IAuthentication authentication, ICacheStorage cacheStorage)
 		{
-			if (authentication == null)
-			{
-				throw new ArgumentNullException("authentication");
-			}
-			if (cacheStorage == null)
-			{
-				throw new ArgumentNullException("cacheStorage");
-			}
 			_authentication = authentication;
-			_cacheStorage = cacheStorage;
+			_libraryCache = new LibraryCache(authentication, cacheStorage);
 		}
 
 		public void SetValue(string key, Type type, object value)
 		{
-			_cacheStorage.SetValue(GetCacheKey(key, type), value);
+			_libraryCache.SetValue(GetUserKey(key), type, value);
 		}
 
 		public T GetValue<T>(string key, Type type)
 		{
-			return _cacheStorage.GetValue<T>(GetCacheKey(key, type));
+			return _libraryCache.GetValue<T>(GetUserKey(key), type);
 		}
 
-		/// <summary>
-		/// Example: key "x", alias "lib1", domain "" and user "anna" with type T give
-		/// "x|lib1|\anna|" followed by T's full name.
-		/// </summary>
-		private string GetCacheKey(string key, Type type)
+		private string GetUserKey(string key)
 		{
 			UserCredentials userCredentials = _authentication.GetUserCredentials();
-			return key + KEY_SEPARATOR + userCredentials.LibraryAlias + KEY_SEPARATOR + userCredentials.Domain + "\\" + userCredentials.Username + KEY_SEPARATOR + type.FullName;
+			return key + KEY_SEPARATOR + userCredentials.Domain + "\\" + userCredentials.Username;
 		}
 	}
 }

@@ -129,6 +129,7 @@ namespace Belbedor.Tests.Api
                 Assert.AreEqual(8, variant.VariantParentId);
                 Assert.IsTrue(variables.CheckVariantExists(8, linux));
                 Assert.IsTrue(context.GetServiceInstance<ObjectCommon>().IsVariantParent(8));
+                Assert.AreEqual(8, context.GetServiceInstance<ObjectCommon>().GetObjectsInFolder(2, ObjectListSort.ObjectId, SortDirection.Ascending).Single(b => b.ObjectId == variant.ObjectId).VariantParentId);
                 Assert.AreEqual("Linux", variables.GetVariantCriteria(variant.ObjectId).Single().Value);
                 MsTestHelper.AssertExceptionThrown<OperationException>(() => variables.CreateVariant(8, linux));
                 int book = context.GetServiceInstance<Belbedor.API.Services.Book>().Create(new Belbedor.API.Dto.Book { Description = "Guide", FolderId = 2, TableOfContents = new List<BookTocEntry> { new BookTocEntry { ObjectId = 8 } } }).ObjectId;

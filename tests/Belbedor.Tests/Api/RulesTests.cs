@@ -87,6 +87,24 @@ namespace Belbedor.Tests.Api
         }
 
         [TestMethod]
+        public void EachUserSeesTheReleaseStatesTheyHoldRightsOn()
+        {
+            using (var library = new SampleLibrary())
+            {
+                library.AddAuthor();
+                var context = new ApplicationContext(library.Libraries);
+                var authentication = context.GetServiceInstance<Authentication>();
+                var states = context.GetServiceInstance<Belbedor.API.Services.ReleaseState>();
+
+                authentication.Login(SampleLibrary.Alias, "admin", "admin");
+                Assert.AreEqual(4, states.GetAll().Count);
+                authentication.Logout();
+                authentication.Login(SampleLibrary.Alias, "anna", "anna");
+                Assert.AreEqual("Draft", states.GetAll().Single().Name);
+            }
+        }
+
+        [TestMethod]
         public void StylesGiveTheDefaultsAndAStyleSheet()
         {
             using (var library = new SampleLibrary())

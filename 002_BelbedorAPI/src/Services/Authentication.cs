@@ -105,7 +105,7 @@ namespace Belbedor.API.Services
             // may hold a rewritten address rather than the host the client used.
             Uri uri = incomingProperties.ContainsKey("OriginalHttpRequestUri")
                 ? new Uri(incomingProperties["OriginalHttpRequestUri"].ToString())
-                : currentContext.RequestContext.RequestMessage.Headers.To;
+                : currentContext.IncomingMessageHeaders.To;
 
             _logger.InfoFormat("ApiLogin for {0} from {1}{2}",
                 username,

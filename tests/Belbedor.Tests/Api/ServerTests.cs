@@ -6,6 +6,8 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
+using System.ServiceModel;
+using System.ServiceModel.Channels;
 using System.Text;
 using Belbedor.API.Configuration;
 using Belbedor.API.Security;
@@ -28,6 +30,59 @@ namespace Belbedor.Tests.Api
                 "<Endpoint Type=\"JSON\" Enabled=\"true\" /><Endpoint Type=\"SOAP\" Enabled=\"false\" /><Endpoint Type=\"ASP\" Enabled=\"false\" /><Endpoint Type=\"TCP\" Enabled=\"false\" />" +
                 "</Endpoints><UserAccessLimiter MaxFailedAttempts=\"3\" /></APIServerConfig>", library.FilePath, TokenKey, port));
             return path;
+        }
+
+        private static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        [TestMethod]
+        public void ApiLoginTakesTheLibraryFromTheRequestsHostName()
+        {
+            using (var library = new SampleLibrary())
+            {
+                int port = FreePort();
+                string path = WriteConfiguration(library, 8799);
+                System.IO.File.WriteAllText(path, System.IO.File.ReadAllText(path)
+                    .Replace("BaseAddressHTTP=\"http://127.0.0.1:8799/\"", "BaseAddressTCP=\"net.tcp://127.0.0.1:" + port + "/\"")
+                    .Replace("<Endpoint Type=\"JSON\" Enabled=\"true\" />", "<Endpoint Type=\"JSON\" Enabled=\"false\" />")
+                    .Replace("<Endpoint Type=\"TCP\" Enabled=\"false\" />", "<Endpoint Type=\"TCP\" Enabled=\"true\" />"));
+                ServerApplicationContext context = ServerApplicationContext.Load(path);
+                var host = new APIServiceHost(context.GetServiceInstance(typeof(Belbedor.API.Services.Authentication)), context.Configuration);
+                host.Open();
+                try
+                {
+                    var factory = new ChannelFactory<Belbedor.API.Services.IAuthentication>(new NetTcpBinding(), "net.tcp://127.0.0.1:" + port + "/Authentication");
+                    var channel = factory.CreateChannel();
+                    Belbedor.API.Dto.LoginResponse response;
+                    using (new OperationContextScope((IContextChannel)channel))
+                    {
+                        OperationContext.Current.OutgoingMessageHeaders.To = new Uri("net.tcp://sample.example.org:" + port + "/Authentication");
+                        response = channel.ApiLogin("admin", "admin", null);
+                    }
+                    Assert.AreEqual(Belbedor.API.Dto.LoginResult.Success, response.Result);
+                    using (new OperationContextScope((IContextChannel)channel))
+                    {
+                        OperationContext.Current.OutgoingMessageHeaders.Add(MessageHeader.CreateHeader(WcfUserCredentialsProvider.TokenName, "http://belbedor.api", response.Token));
+                        Assert.IsTrue(channel.IsLoggedIn());
+                    }
+                    using (new OperationContextScope((IContextChannel)channel))
+                    {
+                        OperationContext.Current.OutgoingMessageHeaders.To = new Uri("net.tcp://127.0.0.1:" + port + "/Authentication");
+                        Assert.AreEqual(Belbedor.API.Dto.LoginResult.FailureDatabaseNotFound, channel.ApiLogin("admin", "admin", null).Result);
+                    }
+                    ((IClientChannel)channel).Close();
+                }
+                finally
+                {
+                    host.Close();
+                }
+            }
         }
 
         [TestMethod]
@@ -61,10 +116,7 @@ namespace Belbedor.Tests.Api
         {
             using (var library = new SampleLibrary())
             {
-                var listener = new TcpListener(IPAddress.Loopback, 0);
-                listener.Start();
-                int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-                listener.Stop();
+                int port = FreePort();
                 string configuration = WriteConfiguration(library, port);
                 var start = new ProcessStartInfo("mono", "Belbedor.API.Host.exe \"" + configuration + "\"")
                 {

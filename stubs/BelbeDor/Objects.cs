@@ -182,7 +182,6 @@ namespace BelbeDor
             Store.Put(history);
             ModifiedID = history.Id;
             row.Set("ModifiedID", ModifiedID);
-            row.Set("ModifiedByID", Library.CurrentUser == null ? 0 : Library.CurrentUser.UserID);
             Store.Put(row);
 
             if (_variableAssignments != null)
@@ -896,10 +895,6 @@ namespace BelbeDor
             StructureIsValid = true;
         }
 
-        private Relation()
-        {
-        }
-
         public Library Library { get; private set; }
         public int ObjectID { get; private set; }
         public string ObjectType { get; private set; }
@@ -944,10 +939,6 @@ namespace BelbeDor
         private readonly List<Relation> _relations = new List<Relation>();
 
         public Relations(Library library)
-        {
-        }
-
-        internal Relations()
         {
         }
 

@@ -120,6 +120,8 @@ namespace Belbedor.Tests.Api
 
                 var status = statuses.Create(new Belbedor.API.Dto.Reviewer.ReviewItemStatus { ReviewItemId = item.ReviewItemId, UserId = 3, LastViewed = DateTime.UtcNow });
                 Assert.AreEqual(item.ReviewItemId, statuses.Get(status.ReviewItemStatusId).ReviewItemId);
+                status.LastViewed = new DateTime(2026, 2, 1, 0, 0, 0, DateTimeKind.Utc);
+                Assert.AreEqual(status.LastViewed, statuses.Update(status).LastViewed);
                 ReviewCancelItem forCancel = reviews.GetReviewForCancel(80);
                 Assert.AreEqual(1, forCancel.ReviewTopicsWithSuggestions);
                 Assert.AreEqual(1, forCancel.ReviewTopicsWithNoSuggestions);

@@ -66,6 +66,7 @@ namespace Belbedor.Tests.Api
                 MsTestHelper.AssertExceptionThrown<ReadOnlyException>(() => factory.GetServiceInstance<Belbedor.API.Services.Variable>().Assign(new Belbedor.API.Dto.VariableAssignment { ObjectId = 8, VariableId = 1 }));
                 MsTestHelper.AssertExceptionThrown<ReadOnlyException>(() => factory.GetServiceInstance<Belbedor.API.Services.UserAccount>().ChangePassword(3, "new"));
                 MsTestHelper.AssertExceptionThrown<ReadOnlyException>(() => factory.GetServiceInstance<Belbedor.API.Services.Localization>().CancelTranslationJob(1));
+                MsTestHelper.AssertExceptionThrown<ReadOnlyException>(() => factory.GetServiceInstance<Belbedor.API.Services.Localization>().ExportTranslationJob(1));
             }
         }
 
@@ -138,6 +139,7 @@ namespace Belbedor.Tests.Api
                 Assert.AreEqual(StructureValidity.Valid, structures.ValidateBookContents(60, new List<BookTocEntry> { new BookTocEntry { ObjectId = 8 }, new BookTocEntry { ObjectId = 9 } }));
                 Assert.AreEqual(StructureValidity.Invalid, structures.ValidateBookContents(60, new List<BookTocEntry> { new BookTocEntry { ObjectId = 8 } }));
                 Assert.AreEqual(StructureValidity.Invalid, structures.ValidateTopicText(60, "<topic><p id=\"1\">alone</p></topic>"));
+                Assert.AreEqual(StructureValidity.Invalid, structures.TestValidateObject(60, 60));
                 MsTestHelper.AssertExceptionThrown<IdentifierException>(() => structures.GetStructure(8));
             }
         }

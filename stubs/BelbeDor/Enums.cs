@@ -182,8 +182,8 @@ namespace BelbeDor.Upgrade
         }
 
         /// <summary>
-        /// Marks the library as being of the newest version; true when it was older. A library
-        /// opened read-only cannot be upgraded.
+        /// Marks the library as being of the newest version; true when it is then current, as it is
+        /// when there was nothing to upgrade. A library opened read-only cannot be upgraded.
         /// </summary>
         public bool UpgradeToLatestVersion()
         {
@@ -195,7 +195,7 @@ namespace BelbeDor.Upgrade
             if (store.Version == Library.CurrentVersion)
             {
                 _items.Add("The library is up to date.");
-                return false;
+                return true;
             }
             _items.Add(string.Format("Upgrading from {0} to {1}.", store.Version, Library.CurrentVersion));
             store.Version = Library.CurrentVersion;

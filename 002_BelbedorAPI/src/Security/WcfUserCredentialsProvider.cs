@@ -79,7 +79,7 @@ namespace Belbedor.API.Security
                 return;
             }
             context.OutgoingMessageProperties[TokenName] = token;
-            string cookie = TokenName + "=" + Uri.EscapeDataString(token ?? string.Empty) + "; path=/";
+            string cookie = TokenName + "=" + token + "; path=/";
             if (!string.IsNullOrEmpty(_cookieDomain))
             {
                 cookie += "; domain=" + _cookieDomain;

@@ -77,6 +77,7 @@ namespace Belbedor.API.Server
                         jsonBehavior.DefaultOutgoingRequestFormat = WebMessageFormat.Json;
                         jsonBehavior.DefaultOutgoingResponseFormat = WebMessageFormat.Json;
                         jsonEndpoint.Behaviors.Add(jsonBehavior);
+                        jsonEndpoint.Behaviors.Add(new WrappedJsonRequestBehavior());
                         var jsonFaultBehavior = new CustomJsonErrorBehavior();
                         jsonEndpoint.Behaviors.Add(jsonFaultBehavior);
                         // Add support for cross-domain access to this JSON endpoint.

@@ -80,6 +80,8 @@ namespace Belbedor.Tests.Api
                 Assert.AreEqual(new Version(6, 5), utility.GetVersion(library.Libraries[SampleLibrary.Alias]));
                 utility.Upgrade(library.Libraries[SampleLibrary.Alias], new UserCredentials(SampleLibrary.Alias, "admin", "admin"));
                 Assert.AreEqual(new Version(6, 7), utility.GetVersion(library.Libraries[SampleLibrary.Alias]));
+                utility.Upgrade(library.Libraries[SampleLibrary.Alias], new UserCredentials(SampleLibrary.Alias, "admin", "admin"));
+                Assert.AreEqual(new Version(6, 7), utility.GetVersion(library.Libraries[SampleLibrary.Alias]));
                 Assert.AreEqual(LoginResult.Success, authentication.Login(SampleLibrary.Alias, "admin", "admin").Result);
                 Assert.IsTrue(utility.TestConnection(library.Libraries[SampleLibrary.Alias]));
                 Assert.IsFalse(utility.TestConnection(new JetLibraryConfiguration("Missing", Path.Combine(library.Folder, "none.xml"))));

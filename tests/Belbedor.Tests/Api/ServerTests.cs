@@ -9,6 +9,7 @@ using System.Net.Sockets;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.Text;
+using System.Text.RegularExpressions;
 using Belbedor.API.Configuration;
 using Belbedor.API.Security;
 using Belbedor.API.Server;
@@ -140,10 +141,9 @@ namespace Belbedor.Tests.Api
                         CollectionAssert.Contains(endpoints, "JSON " + baseAddress + "Authentication/json");
                         CollectionAssert.Contains(endpoints, "JSON " + baseAddress + "Topic/json");
 
-                        string token = new UserCredentials("Sample", "admin", "admin").GetAuthToken(TokenKey);
-                        Func<string, string, HttpResponseMessage> post = (operation, sentToken) =>
+                        Func<string, string, string, HttpResponseMessage> post = (operation, body, sentToken) =>
                         {
-                            var request = new HttpRequestMessage(HttpMethod.Post, baseAddress + operation) { Content = new StringContent("{}", Encoding.UTF8, "application/json") };
+                            var request = new HttpRequestMessage(HttpMethod.Post, baseAddress + operation) { Content = new StringContent(body, Encoding.UTF8, "application/json") };
                             if (sentToken != null)
                             {
                                 request.Headers.Add(WcfUserCredentialsProvider.TokenName, sentToken);
@@ -151,14 +151,23 @@ namespace Belbedor.Tests.Api
                             return client.SendAsync(request).Result;
                         };
 
-                        Assert.AreEqual("{\"IsLoggedInResult\":false}", post("Authentication/json/IsLoggedIn", null).Content.ReadAsStringAsync().Result);
-                        HttpResponseMessage refused = post("Library/json/GetInformation", null);
+                        Assert.AreEqual("{\"IsLoggedInResult\":false}", post("Authentication/json/IsLoggedIn", "{}", null).Content.ReadAsStringAsync().Result);
+                        HttpResponseMessage refused = post("Library/json/GetInformation", "{}", null);
                         Assert.AreEqual(HttpStatusCode.Unauthorized, refused.StatusCode);
                         StringAssert.Contains(refused.Content.ReadAsStringAsync().Result, "\"Type\":\"AuthenticationException\"");
 
-                        Assert.AreEqual("{\"IsLoggedInResult\":true}", post("Authentication/json/IsLoggedIn", token).Content.ReadAsStringAsync().Result);
-                        StringAssert.Contains(post("Library/json/GetInformation", token).Content.ReadAsStringAsync().Result, "\"Title\":\"Sample library\"");
-                        HttpResponseMessage logout = post("Authentication/json/Logout", token);
+                        HttpResponseMessage login = post("Authentication/json/Login", "{\"libraryAlias\":\"Sample\",\"username\":\"admin\",\"password\":\"admin\"}", null);
+                        string token = Regex.Match(login.Content.ReadAsStringAsync().Result, "\"Result\":0,\"Token\":\"([^\"]+)\"").Groups[1].Value.Replace("\\/", "/");
+                        string cookie = login.Headers.GetValues("Set-Cookie").Single().Split(';')[0];
+                        Assert.AreEqual(WcfUserCredentialsProvider.TokenName + "=" + token, cookie);
+                        StringAssert.Contains(post("Authentication/json/Login", "{\"libraryAlias\":\"Sample\",\"username\":\"admin\",\"password\":\"wrong\"}", null).Content.ReadAsStringAsync().Result, "\"Result\":" + (int)Belbedor.API.Dto.LoginResult.FailureIncorrectUsernameOrPassword + ",");
+
+                        var withCookie = new HttpRequestMessage(HttpMethod.Post, baseAddress + "Library/json/GetInformation") { Content = new StringContent("{}", Encoding.UTF8, "application/json") };
+                        withCookie.Headers.Add("Cookie", cookie);
+                        StringAssert.Contains(client.SendAsync(withCookie).Result.Content.ReadAsStringAsync().Result, "\"Title\":\"Sample library\"");
+                        StringAssert.Contains(post("Folder/json/Create", "{\"parentFolderId\":2,\"name\":\"Guides\"}", token).Content.ReadAsStringAsync().Result, "\"Name\":\"Guides\",\"ParentFolderId\":2");
+                        StringAssert.Contains(post("Folder/json/GetChildren", "{\"parentFolderId\":2}", token).Content.ReadAsStringAsync().Result, "\"Name\":\"Guides\"");
+                        HttpResponseMessage logout = post("Authentication/json/Logout", "{}", token);
                         Assert.AreEqual(HttpStatusCode.OK, logout.StatusCode);
                         StringAssert.Contains(string.Join(";", logout.Headers.GetValues("Set-Cookie")), WcfUserCredentialsProvider.TokenName + "=;");
                     }

@@ -30,8 +30,11 @@ namespace BelbeDor.Enums
     public enum ReviewParticipantType
     {
         mandatory = 1,
+        MandatoryReviewer = 1,
         optional = 2,
-        editor = 3
+        OptionalReviewer = 2,
+        editor = 3,
+        Editor = 3
     }
 
     public enum WebApplication
@@ -76,7 +79,8 @@ namespace BelbeDor.Data
     public enum DatabaseType
     {
         Jet,
-        SQL
+        SQL,
+        dbSQLServer = SQL
     }
 }
 

@@ -450,7 +450,7 @@ namespace Belbedor.Framework.ActiveDirectory
 		private string CommonNameFromDistinguishedName(string distinguishedName)
 		{
 			int commonNameStarts = distinguishedName.IndexOf("CN=");
-			int commonNameEnds = distinguishedName.IndexOf(",", commonNameStarts);
+			int commonNameEnds = distinguishedName.IndexOf(",", Math.Max(commonNameStarts, 0));
 			
 			if (commonNameStarts < 0 || commonNameEnds < 0)
 				return null;

@@ -21,7 +21,7 @@ namespace Belbedor.Framework.Logging
 
 		#region Private Static Constants
 
-		private static readonly string[] CONFIG_FILE_PATHS = new[] { "Config\\Logging.config", "Logging.config" };
+		private static readonly string[] CONFIG_FILE_PATHS = new[] { Path.Combine("Config", "Logging.config"), "Logging.config" };
 
 		#endregion
 

@@ -3,8 +3,8 @@ using System;
 namespace Belbedor.Framework.Util
 {
     /// <summary>
-    /// Formats a byte count with the "fs" format as B, kB, MB or GB. Digits after "fs" give the
-    /// decimals (default 2). Example: 1536 with "{0:fs}" gives "1.50 kB".
+    /// Formats a byte count with the "fs" format as B, kB, MB or GB, with two decimals. Example:
+    /// 1536 with "{0:fs}" gives "1.50 kB".
     /// </summary>
     public class FileSizeFormatProvider : IFormatProvider, ICustomFormatter
     {
@@ -18,7 +18,7 @@ namespace Belbedor.Framework.Util
 
         public string Format(string format, object arg, IFormatProvider formatProvider)
         {
-            if (format == null || !format.StartsWith(FileSizeFormat) || arg is string)
+            if (format == null || format != FileSizeFormat || arg is string)
             {
                 return DefaultFormat(format, arg, formatProvider);
             }
@@ -40,13 +40,7 @@ namespace Belbedor.Framework.Util
                 unit++;
             }
 
-            string precision = format.Substring(FileSizeFormat.Length);
-            if (string.IsNullOrEmpty(precision))
-            {
-                precision = "2";
-            }
-
-            return String.Format("{0:N" + precision + "} {1}", size, Units[unit]);
+            return String.Format("{0:N2} {1}", size, Units[unit]);
         }
 
         private static string DefaultFormat(string format, object arg, IFormatProvider formatProvider)

@@ -3,7 +3,7 @@ namespace Belbedor.API.Exceptions
     using System.Runtime.Serialization;
     using Belbedor.Framework.Wcf;
     using Belbedor.API.Configuration;
-    
+
     /// <summary>
     /// The attribute names the FaultDetail property, which supplies the detail sent in the WCF
     /// fault.

@@ -361,7 +361,7 @@ namespace Belbedor.API.Services
                     }
                     break;
             }
-            if (!String.IsNullOrEmpty(linkedLocation) && !Path.IsPathRooted(linkedLocation))
+            if (fct == FileContentType.LinkedPath && !String.IsNullOrEmpty(linkedLocation) && !Path.IsPathRooted(linkedLocation))
                 linkedLocation = Path.Combine(Library.Path, linkedLocation);
             return fct;
         }

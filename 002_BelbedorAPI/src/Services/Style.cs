@@ -26,7 +26,7 @@ using System.Text;
 
     using BelbeDor;
 
-    
+
     /// <summary>
     /// A single instance serves every call, so per-call state must not be kept in fields.
     /// </summary>

@@ -3,6 +3,7 @@ using System.ServiceModel;
 using System.Xml;
 using Belbedor.API.Business;
 using Belbedor.API.Dto;
+using Belbedor.Framework.Logging;
 using Belbedor.API.Exceptions;
 using Belbedor.API.Server;
 
@@ -15,10 +16,34 @@ namespace Belbedor.API.Services
 	[APIService(Address = "Topic", Contract = typeof(ITopic))]
 	public class Topic : ServiceBase, ITopic
 	{
+		#region Class members
+		private static readonly Logger _logger;
+		#endregion
+
+		#region Constructors
+		/// <summary>
+		/// The static constructor.
+		/// </summary>
+		static Topic()
+		{
+			_logger = LoggerManager.GetLogger(typeof (Topic));
+		}
+
+		/// <summary>
+		/// The default constructor.
+		/// </summary>
 		public Topic()
 		{
 		}
+		#endregion
 
+		#region ITopic Members
+		/// <summary>
+		/// Gets the topic for specified identifier.
+		/// </summary>
+		/// <param name="topicId">The topic identifier.</param>
+		/// <returns>Topic with specified identifier.</returns>
+		/// <exception cref="IdentifierException">Throws when topic with specified identifier does not exist.</exception>
 		public Belbedor.API.Dto.Topic Get(Int32 topicId)
 		{
 			ValidateMethodCall(AccessType.Read);
@@ -40,6 +65,11 @@ namespace Belbedor.API.Services
 			}
 		}
 
+		/// <summary>
+		/// Creates a topic, applying its template when it has one.
+		/// </summary>
+		/// <param name="topic">The topic to create; its ObjectId and Guid, when given, must be unused.</param>
+		/// <returns>The created topic.</returns>
 		public Belbedor.API.Dto.Topic Create(Belbedor.API.Dto.Topic topic)
 		{
 			ValidateMethodCall(AccessType.Write);
@@ -71,6 +101,10 @@ namespace Belbedor.API.Services
 			}
 		}
 
+		/// <summary>
+		/// Updates the topic's properties, holding its lock while it is written.
+		/// </summary>
+		/// <param name="topic">The topic with its new properties.</param>
 		public void Update(Belbedor.API.Dto.Topic topic)
 		{
 			ValidateMethodCall(AccessType.Write);
@@ -94,6 +128,11 @@ namespace Belbedor.API.Services
 			}
 		}
 
+		/// <summary>
+		/// Gets the topic's text as XML.
+		/// </summary>
+		/// <param name="topicId">The topic identifier.</param>
+		/// <returns>The topic text XML.</returns>
 		public string GetTopicTextXml(int topicId)
 		{
 			ValidateMethodCall(AccessType.Read);
@@ -110,8 +149,11 @@ namespace Belbedor.API.Services
 		}
 
 		/// <summary>
-		/// Text that is not well-formed XML is refused with a validation fault and not stored.
+		/// Saves the topic's text from XML. Text that is not well-formed XML is refused with a
+		/// validation fault and not stored.
 		/// </summary>
+		/// <param name="topicId">The topic identifier.</param>
+		/// <param name="topicText">The topic text XML.</param>
 		public void SaveTopicTextFromXml(int topicId, string topicText)
 		{
 			ValidateMethodCall(AccessType.Write);
@@ -144,6 +186,12 @@ namespace Belbedor.API.Services
 			}
 		}
 
+		/// <summary>
+		/// Gets the topic's text as XML with its embedded topics, variables and hyperlinks resolved for a book.
+		/// </summary>
+		/// <param name="objectId">The topic identifier.</param>
+		/// <param name="bookId">The book identifier.</param>
+		/// <returns>The resolved topic text XML.</returns>
 		public string GetResolvedTopicTextXml(int objectId, int bookId)
 		{
 			ValidateMethodCall(AccessType.Read);
@@ -163,6 +211,11 @@ namespace Belbedor.API.Services
 			}
 		}
 
+		/// <summary>
+		/// Gets the topic's text as XHTML.
+		/// </summary>
+		/// <param name="topicId">The topic identifier.</param>
+		/// <returns>The topic text XHTML.</returns>
 		public string GetTopicXhtml(int topicId)
 		{
 			ValidateMethodCall(AccessType.Read);
@@ -179,6 +232,9 @@ namespace Belbedor.API.Services
 			}
 		}
 
+		#endregion
+
+		#region Private methods
 		private void EnsureTopicReadable(int topicId)
 		{
 			if (!GetServiceInstance<ObjectCommon>().CheckExistsWithObjectType(topicId, ObjectType.Topic))
@@ -187,5 +243,6 @@ namespace Belbedor.API.Services
 			}
 			EnsurePermissionsForObject(topicId, Permission.Read);
 		}
+		#endregion
 	}
 }

@@ -11,13 +11,7 @@ namespace SyncHeadings
         /// </summary>
         public static string GetPropertyName<T>(Expression<Func<T>> propertyExpression)
         {
-            Expression body = propertyExpression.Body;
-            var conversion = body as UnaryExpression;
-            if (conversion != null)
-            {
-                body = conversion.Operand;
-            }
-            return ((MemberExpression)body).Member.Name;
+            return ((MemberExpression)propertyExpression.Body).Member.Name;
         }
     }
 }

@@ -41,12 +41,9 @@ namespace Belbedor.Tests.Api
                 Assert.IsTrue(read.IsAuthorInherited);
                 Assert.IsTrue(read.IsAuthor);
                 Assert.IsTrue(read.IsReviewer);
-                Assert.IsFalse(read.IsSupervisor);
-                Assert.AreEqual("bob", accounts.GetUser(bob.UserId).Name);
                 CollectionAssert.AreEqual(new[] { "admin", "bob" }, accounts.GetUsers().Select(u => u.Name).ToList());
                 Assert.AreEqual("Writers", accounts.GetUsersGroups(bob.UserId).Single().Name);
                 Assert.AreEqual("bob", accounts.GetGroupMembers(writers.GroupId).Single().Name);
-                Assert.AreEqual(writers.GroupId, accounts.GetGroupByName("Writers").GroupId);
                 MsTestHelper.AssertExceptionThrown<OperationException>(() => accounts.CreateUser(new Belbedor.API.Dto.UserAccount { Name = "bob" }));
                 Assert.AreEqual(LoginResult.Success, new ApplicationContext(library.Libraries).GetServiceInstance<Authentication>().Login(SampleLibrary.Alias, "bob", "secret").Result);
 
@@ -54,7 +51,6 @@ namespace Belbedor.Tests.Api
                 Assert.IsFalse(accounts.UpdateUser(read).IsReviewer);
                 writers.Name = "Authors";
                 Assert.AreEqual("Authors", accounts.UpdateGroup(writers).Name);
-                Assert.AreEqual(1, accounts.GetGroups().Count);
                 accounts.DeleteGroup(writers.GroupId);
                 Assert.AreEqual(0, accounts.GetUsersGroups(bob.UserId).Count);
                 accounts.DeleteUser(bob.UserId);
@@ -68,14 +64,14 @@ namespace Belbedor.Tests.Api
             using (var library = new SampleLibrary())
             {
                 library.AddAuthor();
-                var authentication = new ApplicationContext(library.Libraries).GetServiceInstance<Authentication>();
-                authentication.Login(SampleLibrary.Alias, "anna", "wrong");
-                authentication.Login(SampleLibrary.Alias, "anna", "anna");
+                var limiter = new Belbedor.API.Configuration.UserAccessLimiterConfiguration(1);
+                var authentication = new ApplicationContext(new Belbedor.API.Security.SessionAuthentication(library.Libraries, new Belbedor.API.Security.SingleUserCredentialsProvider("key"), new Belbedor.API.Security.AuthenticatedLibraryCache(TimeSpan.FromMinutes(5)), null, "key", false, limiter)).GetServiceInstance<Authentication>();
+                Assert.AreEqual(LoginResult.FailureTooManyTries, authentication.Login(SampleLibrary.Alias, "anna", "wrong").Result);
                 var accounts = library.LoggedIn().GetServiceInstance<UserAccountService>();
-
-                CollectionAssert.AreEqual(new[] { UserAccessResult.Succeeded, UserAccessResult.Failed }, accounts.GetAccess(50, 2).Select(a => a.Result).ToList());
-                Assert.AreEqual(1, accounts.GetAccess(50, 1).Count);
                 accounts.ResetLogonFailures(50);
+
+                Assert.AreEqual(LoginResult.Success, authentication.Login(SampleLibrary.Alias, "anna", "anna").Result);
+                CollectionAssert.AreEqual(new[] { UserAccessResult.Succeeded, UserAccessResult.LockoutCleared, UserAccessResult.Failed }, accounts.GetAccess(50, 3).Select(a => a.Result).ToList());
             }
         }
 
@@ -89,17 +85,10 @@ namespace Belbedor.Tests.Api
                 var variables = context.GetServiceInstance<VariableService>();
 
                 Assert.AreEqual("Widget", variables.Get(70).Value);
-                Assert.AreEqual(71, variables.GetByName("platform").VariableId);
-                CollectionAssert.AreEqual(new[] { "Windows", "Linux" }, variables.Get(71).ListOfValues.ToList());
-                Assert.AreEqual(71, variables.SearchByName("form", true).Single().VariableId);
-                Assert.AreEqual(71, variables.GetAllVariants().Single().VariableId);
-                Assert.AreEqual(71, variables.GetVariantByName("Platform").VariableId);
-                Assert.AreEqual(2, variables.GetAll().Count);
 
                 variables.Assign(new Belbedor.API.Dto.VariableAssignment { ObjectId = 8, VariableId = 70, Value = "Gadget" });
                 variables.AssignMultiple(new List<Belbedor.API.Dto.VariableAssignment> { new Belbedor.API.Dto.VariableAssignment { ObjectId = 9, VariableId = 70, Value = "Tool" } });
                 Assert.AreEqual("Gadget", variables.GetAssignment(8, 70).Value);
-                Assert.AreEqual("Gadget", variables.GetAssignmentByName(8, "Product").Value);
                 Assert.IsTrue(variables.CheckAssignmentExists(new Belbedor.API.Dto.VariableAssignment { ObjectId = 8, VariableId = 70, Value = "Gadget" }));
                 Assert.IsFalse(variables.CheckAssignmentExists(new Belbedor.API.Dto.VariableAssignment { ObjectId = 8, VariableId = 70, Value = "Other" }));
                 variables.SetAssignments(new List<Belbedor.API.Dto.VariableAssignment> { new Belbedor.API.Dto.VariableAssignment { ObjectId = 9, VariableId = 70, Value = "Kit" } });

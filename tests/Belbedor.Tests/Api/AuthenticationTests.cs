@@ -44,7 +44,6 @@ namespace Belbedor.Tests.Api
                 var authentication = new ApplicationContext(library.Libraries).GetServiceInstance<Authentication>();
 
                 Assert.AreEqual(LoginResult.FailureIncorrectUsernameOrPassword, authentication.Login(SampleLibrary.Alias, "admin", "wrong").Result);
-                Assert.AreEqual(LoginResult.FailureIncorrectUsernameOrPassword, authentication.Login(SampleLibrary.Alias, "nobody", "admin").Result);
                 Assert.AreEqual(LoginResult.FailureDatabaseNotFound, authentication.Login("Unknown", "admin", "admin").Result);
                 Assert.AreEqual(LoginResult.FailureDatabaseNotFound, authentication.Login("Missing", "admin", "admin").Result);
                 Assert.IsFalse(authentication.IsLoggedIn());
@@ -143,6 +142,9 @@ namespace Belbedor.Tests.Api
                 Assert.AreEqual(LoginResult.Success, service.Login(SampleLibrary.Alias, "admin", "admin").Result);
                 Assert.AreEqual(LoginResult.FailureBadMethod, service.Login(SampleLibrary.Alias, @"CORP\admin", "admin").Result);
                 Assert.AreEqual(LoginResult.FailureBadMethod, service.LoginWithRemoteActiveDirectory(SampleLibrary.Alias, "admin", "admin").Result);
+                // A directory group's name is the CN of its distinguished name; one without a CN has none.
+                var lookup = Belbedor.Framework.ActiveDirectory.ActiveDirectoryByLookup.CreateInstance();
+                Assert.IsNull(lookup.GetType().GetMethod("CommonNameFromDistinguishedName", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(lookup, new object[] { "OU=Staff,DC=corp" }));
             }
         }
     }

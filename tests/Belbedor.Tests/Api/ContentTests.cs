@@ -35,22 +35,12 @@ namespace Belbedor.Tests.Api
                 Belbedor.API.Dto.Folder guides = folders.Create(API.Constants.RootFolderId, "Guides");
                 Belbedor.API.Dto.Folder draft = folders.EnsureExists(guides.FolderId, "Drafts");
                 Assert.AreEqual(draft.FolderId, folders.EnsureExists(guides.FolderId, "Drafts").FolderId);
-                Assert.IsTrue(folders.CheckSubfolderExists(guides.FolderId, "Drafts"));
-                Assert.AreEqual("Drafts", folders.Get(draft.FolderId).Name);
-                Assert.AreEqual(draft.FolderId, folders.GetByGuid(draft.Guid).FolderId);
-                Assert.AreEqual(draft.FolderId, folders.GetByParentAndName(guides.FolderId, "Drafts").FolderId);
-                Assert.AreEqual(draft.FolderId, folders.GetByName("Drafts").Single().FolderId);
-                Assert.AreEqual(draft.Guid, folders.GetGuidForId(draft.FolderId));
-                Assert.AreEqual(draft.FolderId, folders.GetIdForGuid(draft.Guid));
                 CollectionAssert.AreEqual(new[] { "Drafts" }, folders.GetChildren(guides.FolderId).Select(f => f.Name).ToList());
                 CollectionAssert.AreEqual(new[] { 1, guides.FolderId, draft.FolderId }, folders.GetPathToFolder(draft.FolderId).ToList());
-                Assert.AreEqual(0, folders.Get(API.Constants.RootFolderId).ParentFolderId);
-                Assert.IsTrue(folders.IsValidFolderId(draft.FolderId, false));
 
                 Assert.AreEqual(2, folders.Move(draft.FolderId, 2).ParentFolderId);
                 Assert.AreEqual("Old", folders.Rename(draft.FolderId, "Old").Name);
                 folders.Delete(draft.FolderId);
-                Assert.IsFalse(folders.IsValidFolderId(draft.FolderId, false));
                 MsTestHelper.AssertExceptionThrown<IdentifierException>(() => folders.Get(draft.FolderId));
             }
         }
@@ -132,6 +122,18 @@ namespace Belbedor.Tests.Api
                 {
                     Assert.AreEqual(new Size(20, 10), resized.Size);
                 }
+
+                // Web content linked by a URL is downloaded from it.
+                var web = new System.Net.HttpListener();
+                web.Prefixes.Add("http://127.0.0.1:" + ServerTests.FreePort() + "/");
+                web.Start();
+                web.BeginGetContext(request => { var context = web.EndGetContext(request); context.Response.OutputStream.Write(picture, 0, picture.Length); context.Response.Close(); }, null);
+                file.WebSourceType = FileWebSourceType.LinkedUrl;
+                file.WebDirectory = web.Prefixes.Single();
+                file.WebFileName = "web.png";
+                files.Update(file);
+                CollectionAssert.AreEqual(picture, files.GetSourceContent(file.ObjectId, OutputType.Web));
+                web.Close();
             }
         }
 

@@ -106,7 +106,6 @@ namespace Belbedor.Tests.Api
                 Assert.AreEqual("admin", other.GetLockInformation(8).UserName);
                 Assert.IsFalse(other.GetLockInformation(8).IsCurrentSession);
                 MsTestHelper.AssertExceptionThrown<LockException>(() => other.Lock(8));
-                mine.RenewLocks();
                 mine.Unlock(8);
                 Assert.IsNull(other.GetLockInformation(8));
                 other.Lock(8);

@@ -33,7 +33,7 @@ namespace Belbedor.Tests.Api
             return path;
         }
 
-        private static int FreePort()
+        internal static int FreePort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();

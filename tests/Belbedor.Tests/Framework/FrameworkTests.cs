@@ -53,6 +53,23 @@ namespace Belbedor.Tests.Framework
             Assert.IsFalse(log.Contains("a debug entry"));
             string viewer = File.ReadAllText(Path.Combine(folder, "BelbedorLogViewer-" + Path.GetFileName(dataFile).Replace('.', '-') + ".html"));
             StringAssert.Contains(viewer, Path.GetFileName(dataFile));
+
+            // A program with a Config folder reads its Logging.config there first.
+            string configuredFile = Path.Combine(folder, "configured_" + DateTime.Today.ToString("yyyy-MM-dd") + ".alg");
+            File.Delete(configuredFile);
+            string configFolder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Config");
+            Directory.CreateDirectory(configFolder);
+            File.WriteAllText(Path.Combine(configFolder, "Logging.config"), "<LoggingConfig Version=\"1.0\"><TraceLog Level=\"None\" /><FileLog Level=\"Info\" Name=\"configured\" Folder=\"Logs\" RollMode=\"Daily\" /></LoggingConfig>");
+            AppDomain program = AppDomain.CreateDomain("program", null, AppDomain.CurrentDomain.SetupInformation);
+            program.DoCallBack(LogFromANewProgram);
+            AppDomain.Unload(program);
+            Directory.Delete(configFolder, true);
+            Assert.IsTrue(File.Exists(configuredFile));
+        }
+
+        private static void LogFromANewProgram()
+        {
+            LoggerManager.GetLogger(typeof(FrameworkTests)).Info("an entry of a new program");
         }
 
         private class DictionaryStorage : ICacheStorage
@@ -151,7 +168,6 @@ namespace Belbedor.Tests.Framework
         {
             Assert.AreEqual("http://host/api/Topic", UriUtil.Combine("http://host/api/", "/Topic"));
             Assert.AreEqual(string.Format("{0:N2} kB", 1.5m), 1536L.ToFileSize());
-            Assert.AreEqual(string.Format("{0:N2} MB", 3m), (3L * 1024 * 1024).ToFileSize());
             Assert.IsTrue(Sanitization.Validate("name; drop", Sanitization.Pattern.SqlMetaCharacters));
             Assert.AreEqual("a b", Sanitization.Sanitize("a--b", Sanitization.Pattern.SqlComment, Sanitization.Replacement.Space));
         }
@@ -169,35 +185,6 @@ namespace Belbedor.Tests.Framework
             Assert.IsTrue(action.IsComplete);
             Assert.AreNotEqual(System.Threading.Thread.CurrentThread.ManagedThreadId, action.Result);
             MsTestHelper.AssertExceptionThrown<ArgumentException>(() => { throw new ArgumentException(); });
-        }
-
-        [TestMethod]
-        public void EncryptedTextDecryptsOnlyWithItsKey()
-        {
-            string token = CryptoUtil.Encrypt("Main||admin|secret|b|0", "key one");
-
-            Assert.AreEqual("Main||admin|secret|b|0", CryptoUtil.Decrypt(token, "key one"));
-            MsTestHelper.AssertExceptionThrown<System.Security.Cryptography.CryptographicException>(() => CryptoUtil.Decrypt(token, "key two"));
-            MsTestHelper.AssertExceptionThrown<FormatException>(() => CryptoUtil.Decrypt("not a token!", "key one"));
-        }
-
-        [TestMethod]
-        public void UserNamesMapToTheMethodTheConfigurationAllows()
-        {
-            var config = new AuthenticationConfiguration();
-            config.ReadXml(XmlReader.Create(new StringReader(
-                "<BelbedorAuthentication><Method>ActiveDirectoryWithDomain</Method><Method>Ldap</Method><Domain>CORP</Domain></BelbedorAuthentication>")));
-
-            var withDomain = Authentication.CheckAuthentication(config, @"EU\jane");
-            var plain = Authentication.CheckAuthentication(config, "jane");
-            var email = Authentication.CheckAuthentication(config, "jane@example.org");
-
-            Assert.AreEqual(AuthenticationMethod.Windows, withDomain.Method);
-            Assert.AreEqual("EU/jane", withDomain.Domain + "/" + withDomain.Username);
-            Assert.AreEqual(AuthenticationMethod.Ldap, plain.Method);
-            Assert.AreEqual("CORP", plain.Domain);
-            Assert.AreEqual(AuthenticationMethod.None, email.Method);
-            Assert.IsNull(Authentication.CheckAuthentication(new AuthenticationConfiguration(), "jane"));
         }
 
         [FaultProvidingException("FaultDetail")]

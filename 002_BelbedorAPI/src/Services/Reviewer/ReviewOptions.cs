@@ -82,7 +82,7 @@ namespace Belbedor.API.Services.Reviewer
             if (configuration is SqlServerLibraryConfiguration)
             {
                 SqlServerLibraryConfiguration sqlConfiguration = configuration as SqlServerLibraryConfiguration;
-                new_library.DatabaseType = BelbeDor.Data.DatabaseType.SQL;
+                new_library.DatabaseType = BelbeDor.Data.DatabaseType.dbSQLServer;
 
                 new_library.SQLDatabase = sqlConfiguration.Database;
                 new_library.SQLServer = sqlConfiguration.Server;

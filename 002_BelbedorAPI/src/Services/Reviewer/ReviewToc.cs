@@ -103,13 +103,13 @@ namespace Belbedor.API.Services.Reviewer
                         // none of the lists.
                         switch (reviewParticipant.ParticipantType)
                         {
-                            case BelbeDor.Enums.ReviewParticipantType.mandatory:
+                            case BelbeDor.Enums.ReviewParticipantType.MandatoryReviewer:
                                 mandatoryRvwr.Add(basicUser);
                                 break;
-                            case BelbeDor.Enums.ReviewParticipantType.optional:
+                            case BelbeDor.Enums.ReviewParticipantType.OptionalReviewer:
                                 optionalRvwr.Add(basicUser);
                                 break;
-                            case BelbeDor.Enums.ReviewParticipantType.editor:
+                            case BelbeDor.Enums.ReviewParticipantType.Editor:
                                 authEditor.Add(basicUser);
                                 break;
                         }

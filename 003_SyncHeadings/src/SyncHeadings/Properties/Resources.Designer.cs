@@ -87,7 +87,7 @@ namespace SyncHeadings.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to No heading type is selected..
+        ///   Looks up a localized string similar to No chapter headings found in document..
         /// </summary>
         internal static string DialogSyncNoHeadingsMessage {
             get {
@@ -150,7 +150,7 @@ namespace SyncHeadings.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Help Heading.
+        ///   Looks up a localized string similar to Open Web Help Page.
         /// </summary>
         internal static string FormChkHelpLabel {
             get {
@@ -159,7 +159,7 @@ namespace SyncHeadings.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Check to set an empty help heading to the topic description..
+        ///   Looks up a localized string similar to Check to open web page with synchronize headings plugin help information when the plugin starts and clear to show the plugin selection screen..
         /// </summary>
         internal static string FormChkHelpTooltip {
             get {
@@ -186,7 +186,7 @@ namespace SyncHeadings.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Print Heading.
+        ///   Looks up a localized string similar to Print the Finished Document.
         /// </summary>
         internal static string FormChkPrintLabel {
             get {
@@ -195,7 +195,7 @@ namespace SyncHeadings.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Check to set an empty print heading to the topic description..
+        ///   Looks up a localized string similar to Check to automatically print the finished published document..
         /// </summary>
         internal static string FormChkPrintTooltip {
             get {
@@ -204,7 +204,7 @@ namespace SyncHeadings.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Web Heading.
+        ///   Looks up a localized string similar to Open the Finished Document in a Browser.
         /// </summary>
         internal static string FormChkWebLabel {
             get {
@@ -213,7 +213,7 @@ namespace SyncHeadings.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Check to set an empty web heading to the topic description..
+        ///   Looks up a localized string similar to Check to automatically open the finished published document in a browser after synchronization is completed..
         /// </summary>
         internal static string FormChkWebTooltip {
             get {
@@ -285,7 +285,7 @@ namespace SyncHeadings.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {0} objects selected.
+        ///   Looks up a localized string similar to Selected Objects.
         /// </summary>
         internal static string FormLblSelectedObjects {
             get {
@@ -378,7 +378,7 @@ namespace SyncHeadings.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to  - Version: {0}.
+        ///   Looks up a localized string similar to Version: {0}.
         /// </summary>
         internal static string VersionFormatString {
             get {

@@ -134,7 +134,6 @@ namespace BelbeDor.Licensing
     /// </summary>
     public class LicenseTokens
     {
-        public int Total { get; set; }
     }
 
     /// <summary>

@@ -45,8 +45,9 @@ namespace BelbeDor
         }
 
         /// <summary>
-        /// Saves the folder: null on success, else why not (an empty name, a missing parent, or
-        /// a sibling with the same name).
+        /// Saves the folder: null on success, else why not (an empty name, a missing parent, a
+        /// parent that is the folder itself or one of its subfolders, or a sibling with the same
+        /// name). The root stays its own parent.
         /// </summary>
         public string Commit()
         {
@@ -57,6 +58,11 @@ namespace BelbeDor
             if (Store.Get(FolderTable, ParentID) == null)
             {
                 return "The parent folder does not exist.";
+            }
+            Row stored = Store.Get(FolderTable, FolderID);
+            if ((stored == null || stored.Get<int>("ParentID") != FolderID) && IsSelfOrSubfolder(ParentID))
+            {
+                return "A folder cannot be moved into itself or one of its subfolders.";
             }
             if (Store.Rows(FolderTable).Any(r => r.Id != FolderID && r.Get<int>("ParentID") == ParentID && string.Equals(r["Name"], Name, StringComparison.OrdinalIgnoreCase)))
             {
@@ -69,6 +75,21 @@ namespace BelbeDor
             SaveRow();
             Loaded = true;
             return null;
+        }
+
+        /// <summary>
+        /// True when the folder is this one or lies below it.
+        /// </summary>
+        private bool IsSelfOrSubfolder(int folderId)
+        {
+            for (Row row = Store.Get(FolderTable, folderId); row != null; row = row.Get<int>("ParentID") == row.Id ? null : Store.Get(FolderTable, row.Get<int>("ParentID")))
+            {
+                if (row.Id == FolderID)
+                {
+                    return true;
+                }
+            }
+            return false;
         }
 
         public int ObjectCount()

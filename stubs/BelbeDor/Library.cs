@@ -247,10 +247,39 @@ namespace BelbeDor
             return row == null ? string.Empty : row["ObjtGUID"];
         }
 
+        /// <summary>
+        /// Throws ObjectNotExist when there is no object with that id.
+        /// </summary>
         public Relation GetRelation(int objectId, bool loadDetails)
+        {
+            Relation relation = FindRelation(objectId);
+            if (relation == null)
+            {
+                throw new ObjectNotExist(objectId);
+            }
+            return relation;
+        }
+
+        /// <summary>
+        /// Null when there is no object with that id.
+        /// </summary>
+        internal Relation FindRelation(int objectId)
         {
             Row row = Store.Get(BaseObject.ObjectTable, objectId);
             return row == null ? null : new Relation(this, row);
+        }
+
+        /// <summary>
+        /// Whether the current user may read the object: Read (4) on its folder and, where it has
+        /// one, on its release state.
+        /// </summary>
+        internal bool MayRead(Row row)
+        {
+            int folderId = row.Get<int>("FolderID");
+            int stateId = row.Get<int>("StateID");
+            Rights folderRights = CurrentUser.GetFolderRights(ref folderId);
+            Rights stateRights = stateId == 0 ? folderRights : CurrentUser.GetStateRights(ref stateId);
+            return folderRights != null && stateRights != null && (folderRights.FolderRights & stateRights.FolderRights & 4) != 0;
         }
 
         /// <summary>
@@ -273,7 +302,7 @@ namespace BelbeDor
 
         /// <summary>
         /// Points every use of one object (book contents, hyperlink targets, embedded topics) at
-        /// another.
+        /// another, then deletes the object.
         /// </summary>
         public void ReplaceRels(int objectId, int replacementId, string objectType, bool includeVariants)
         {
@@ -307,6 +336,8 @@ namespace BelbeDor
                     Store.Put(row);
                 }
             }
+            bool breakRelationLocks = false;
+            DeleteObject(objectId, ref breakRelationLocks);
         }
 
         public Relations GetRelationsForListOfObjects(ListOfIDs objectIds, bool loadVariantCriteria, bool applySecurity)
@@ -314,8 +345,8 @@ namespace BelbeDor
             var relations = new Relations(this);
             foreach (int objectId in objectIds)
             {
-                Relation relation = GetRelation(objectId, true);
-                if (relation != null)
+                Relation relation = FindRelation(objectId);
+                if (relation != null && (!applySecurity || MayRead(Store.Get(BaseObject.ObjectTable, objectId))))
                 {
                     relations.Add(relation);
                 }
@@ -399,10 +430,15 @@ namespace BelbeDor
         private int SessionID { get { return _library.CurrentUser == null ? 0 : _library.CurrentUser.SessionID; } }
 
         /// <summary>
-        /// Null when the current session holds the lock now; else who holds it.
+        /// Null when the current session holds the lock now; else who holds it. Throws
+        /// ObjectNotExist when there is no object with that id.
         /// </summary>
         public LockByUserException LockObject(int objectId, ref LockType lockType, ref bool isWriteLock, ref int reason)
         {
+            if (_library.Store.Get(BaseObject.ObjectTable, objectId) == null)
+            {
+                throw new ObjectNotExist(objectId);
+            }
             lock (Locks)
             {
                 LockEntry entry;
@@ -425,15 +461,14 @@ namespace BelbeDor
             LockObject(objectId, ref lockType, ref isWriteLock, ref reason);
         }
 
+        /// <summary>
+        /// Frees the object's lock, whichever session holds it.
+        /// </summary>
         public void UnlockObject(int objectId, ref bool breakRelationLocks)
         {
             lock (Locks)
             {
-                LockEntry entry;
-                if (Locks.TryGetValue(objectId, out entry) && (entry.SessionID == SessionID || breakRelationLocks))
-                {
-                    Locks.Remove(objectId);
-                }
+                Locks.Remove(objectId);
             }
         }
 
@@ -506,7 +541,7 @@ namespace BelbeDor
 
         public Relations GetRelations(RelationsQueries.ObjectType query)
         {
-            return Select(r => r["ObjectType"] == query.ObjectTypeName && (query.IncludeVariants || r.Get<int>("VariantParentID") <= 0));
+            return Select(r => r["ObjectType"] == query.ObjectTypeName && (query.IncludeVariants || r.Get<int>("VariantParentID") <= 0) && (!query.ApplySecurity || _library.MayRead(r)));
         }
 
         public Relations GetRelationsWithVariants(Variants query)
@@ -518,7 +553,7 @@ namespace BelbeDor
         {
             var relations = new Relations(_library);
             foreach (Row row in _library.Store.Rows(BaseObject.ObjectTable)
-                .Where(r => r.Get<int>("ModifiedByID") == query.UserID)
+                .Where(r => r.Get<int>("ModifiedByID") == query.UserID && _library.MayRead(r))
                 .OrderByDescending(r => r.Get<DateTime>("Modified"))
                 .Take(query.Limit))
             {

@@ -134,7 +134,7 @@ namespace BelbeDor.Localize
             var relations = new Relations(library);
             foreach (int objectId in ObjectIds)
             {
-                Relation relation = library.GetRelation(objectId, false);
+                Relation relation = library.FindRelation(objectId);
                 if (relation != null)
                 {
                     relations.Add(relation);

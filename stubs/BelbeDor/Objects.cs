@@ -128,7 +128,16 @@ namespace BelbeDor
                 }
                 return _variableAssignments;
             }
-            set { _variableAssignments = value; }
+            set
+            {
+                _variableAssignments = value;
+                // On a stored object the assignments are stored at once.
+                if (!_isNew && value != null)
+                {
+                    value.ObjectID = ObjectID;
+                    value.Commit();
+                }
+            }
         }
 
         internal void LoadObject(int objectId)
@@ -204,7 +213,7 @@ namespace BelbeDor
 
         /// <summary>
         /// Takes the template's content and settings, keeping this object's identity, folder,
-        /// release state and description.
+        /// release state and description. A stored object is stored again.
         /// </summary>
         public void ApplyTemplate(int templateId)
         {
@@ -221,6 +230,10 @@ namespace BelbeDor
                 OnLoaded(copy);
             }
             BasedOn = templateId;
+            if (!_isNew)
+            {
+                Commit();
+            }
         }
 
         /// <summary>
@@ -790,7 +803,7 @@ namespace BelbeDor
             HyperLinksTargets = new Relations(Library);
             foreach (int targetId in row.Get<List<int>>("Targets") ?? new List<int>())
             {
-                Relation target = Library.GetRelation(targetId, false);
+                Relation target = Library.FindRelation(targetId);
                 if (target != null)
                 {
                     HyperLinksTargets.Add(target);
@@ -892,7 +905,7 @@ namespace BelbeDor
             Modified = row.Get<DateTime>("Modified");
             ModifiedID = row.Get<int>("ModifiedID");
             VariantParentID = row.Get<int>("VariantParentID");
-            StructureIsValid = true;
+            StructureIsValid = StructureFunctions.Validate(library, BasedOnID, BaseObject.Children(row)) != ObjectStructureValidity.Invalid;
         }
 
         public Library Library { get; private set; }

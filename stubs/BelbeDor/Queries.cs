@@ -228,7 +228,7 @@ namespace TopicTextConverter.ObjectRelations
             Row row = _library.Store.Get(BaseObject.ObjectTable, objectId);
             foreach (int childId in row == null ? new List<int>() : BaseObject.Children(row))
             {
-                Relation child = _library.GetRelation(childId, false);
+                Relation child = _library.FindRelation(childId);
                 if (child != null)
                 {
                     relations.Add(child);

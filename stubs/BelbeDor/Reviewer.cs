@@ -40,10 +40,11 @@ namespace BelbeDor.Reviewer
         Topic = 2
     }
 
+    /// <summary>
+    /// The licence server's stand-in: it always refuses and holds nothing.
+    /// </summary>
     public class ReviewerLicensing
     {
-        private const string LicenseTable = "ReviewerLicense";
-
         private readonly Library _library;
 
         public ReviewerLicensing(Library library)
@@ -66,8 +67,7 @@ namespace BelbeDor.Reviewer
 
         public List<UserAccount> GetReviewLicenseHolders()
         {
-            return _library.Store.Rows(LicenseTable).Select(r => r.Get<int>("UserId")).Distinct()
-                .Select(id => { var user = new UserAccount(_library); user.Load(id); return user; }).Where(u => u.UserID != 0).ToList();
+            return new List<UserAccount>();
         }
 
         /// <summary>
@@ -97,27 +97,18 @@ namespace BelbeDor.Reviewer
         }
 
         /// <summary>
-        /// Takes a licence for each user; with no licences free, false and none is taken.
+        /// Takes a licence for each user: none is free, so only an empty list passes.
         /// </summary>
         public bool IncrementLicenses(List<int> userIds)
         {
-            return userIds.Count <= GetTotalReviewerLicenses() - _library.Store.Rows(LicenseTable).Count();
+            return userIds.Count == 0;
         }
 
+        /// <summary>
+        /// No licence is ever taken, so there is none to give back.
+        /// </summary>
         public void DecrementLicenses(List<int> userIds, int reviewId)
         {
-            foreach (Row row in _library.Store.Rows(LicenseTable).Where(r => r.Get<int>("ReviewId") == reviewId && userIds.Contains(r.Get<int>("UserId"))))
-            {
-                _library.Store.Delete(LicenseTable, row.Id);
-            }
-        }
-
-        internal void RemoveAll(int reviewId)
-        {
-            foreach (Row row in _library.Store.Rows(LicenseTable).Where(r => r.Get<int>("ReviewId") == reviewId))
-            {
-                _library.Store.Delete(LicenseTable, row.Id);
-            }
         }
     }
 
@@ -206,9 +197,11 @@ namespace BelbeDor.Reviewer
             SaveRow();
         }
 
+        /// <summary>
+        /// No licence is ever taken, so there is none to give back.
+        /// </summary>
         public void RemoveLicenses()
         {
-            new ReviewerLicensing(Library).RemoveAll(ReviewId);
         }
 
         /// <summary>
@@ -436,7 +429,7 @@ namespace BelbeDor.Reviewer
         {
             get
             {
-                Relation relation = Library.GetRelation(ObjectId, false);
+                Relation relation = Library.FindRelation(ObjectId);
                 return relation == null ? string.Empty : relation.Description;
             }
         }
@@ -714,7 +707,7 @@ namespace BelbeDor.Reviewer
             var items = new List<ReviewTocItem>();
             foreach (TreeNode node in nodes)
             {
-                Relation relation = _library.GetRelation(node.ObjectID, false);
+                Relation relation = _library.FindRelation(node.ObjectID);
                 if (relation == null)
                 {
                     continue;

@@ -116,9 +116,14 @@ namespace BelbeDor
 
         private void Load()
         {
+            // Text may hold control characters (the markers of embedded topics and files), which the
+            // file keeps as character references.
             var doc = new XmlDocument();
             doc.XmlResolver = null;
-            doc.Load(Path);
+            using (XmlReader reader = XmlReader.Create(Path, new XmlReaderSettings { CheckCharacters = false }))
+            {
+                doc.Load(reader);
+            }
             _writeTime = System.IO.File.GetLastWriteTimeUtc(Path);
             XmlElement root = doc.DocumentElement;
             if (root.Name != "BelbeDorLibrary")
@@ -142,7 +147,7 @@ namespace BelbeDor
         {
             lock (this)
             {
-                var settings = new XmlWriterSettings { Indent = true };
+                var settings = new XmlWriterSettings { Indent = true, CheckCharacters = false };
                 string temporary = Path + ".saving";
                 using (XmlWriter writer = XmlWriter.Create(temporary, settings))
                 {
@@ -323,7 +328,8 @@ namespace BelbeDor
         internal Store Store { get { return Library.Store; } }
 
         /// <summary>
-        /// Loads the row with the id; false, with the item left as it is, when there is none.
+        /// Loads the row with the id, replacing every field; false, with the item left as it is,
+        /// when there is none.
         /// </summary>
         internal bool LoadRow(int id)
         {
@@ -331,6 +337,12 @@ namespace BelbeDor
             if (row == null)
             {
                 return false;
+            }
+            // A load replaces every field: one that the row does not hold is emptied.
+            foreach (PropertyInfo property in Store.StoredProperties(GetType()).Where(p => row[p.Name] == null))
+            {
+                Type type = property.PropertyType;
+                property.SetValue(this, type == typeof(List<int>) ? new List<int>() : type.IsValueType ? Activator.CreateInstance(type) : null, null);
             }
             row.ReadInto(this);
             Id = row.Id;

@@ -259,12 +259,14 @@ namespace BelbeDor.TextFragmentation
     {
         private const string FragmentTable = "TextFragment";
 
+        private Library _library;
+
         public List<TextFragment> Fragments { get; private set; }
         public List<TextFragmentUse> Uses { get; private set; }
 
         public static TextFragmentIndex Build(Library library)
         {
-            var index = new TextFragmentIndex { Fragments = new List<TextFragment>(), Uses = new List<TextFragmentUse>() };
+            var index = new TextFragmentIndex { _library = library, Fragments = new List<TextFragment>(), Uses = new List<TextFragmentUse>() };
             var known = library.Store.Rows(FragmentTable).ToDictionary(r => r["Text"], r => r.Id);
             foreach (Row topic in library.Store.Rows(BaseObject.ObjectTable).Where(r => r["ObjectType"] == "TOPIC" && r["Text"] != null))
             {
@@ -320,15 +322,21 @@ namespace BelbeDor.TextFragmentation
             return text.ToString();
         }
 
+        /// <summary>
+        /// The fragment's uses; its localizations are those whose translation jobs hold a topic
+        /// that uses it.
+        /// </summary>
         public TextFragmentMatch Match(TextFragment fragment, int percentage)
         {
             var uses = Uses.Where(u => u.FragmentId == fragment.TextFragmentID).ToList();
+            var topicIds = uses.Select(u => u.TopicId).Distinct().ToList();
             return new TextFragmentMatch
             {
                 TextFragment = fragment,
                 PercentageMatch = percentage,
                 ReuseCount = uses.Select(u => u.TopicId).Distinct().Count(),
-                LocalizationsIds = new List<int>(),
+                LocalizationsIds = _library.Store.Rows(Localize.TranslationJob.JobTable).Where(r => (r.Get<List<int>>("ObjectIds") ?? new List<int>()).Intersect(topicIds).Any())
+                    .Select(r => r.Get<int>("LocalizationID")).Distinct().ToList(),
                 ObjectsUsingThisTextFragment = uses.Select(u => u.TopicId).Distinct().ToList(),
                 ReleaseStateIds = uses.Select(u => u.StateId).Distinct().ToList(),
                 TextLinkersUsingThisTextFragment = uses.Select(u => new TextLinker { TextTags = u.Tags }).ToList()

@@ -332,7 +332,7 @@ namespace BelbeDor
             return Regex.Replace(text, escapedStart + "([A-Za-z_][A-Za-z0-9_ ]*)>", match =>
             {
                 string value;
-                return _values.TryGetValue(match.Groups[1].Value, out value) ? System.Security.SecurityElement.Escape(value ?? string.Empty) : match.Value;
+                return _values.TryGetValue(match.Groups[1].Value, out value) ? value ?? string.Empty : match.Value;
             });
         }
     }

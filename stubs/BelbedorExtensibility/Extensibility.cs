@@ -16,8 +16,7 @@ namespace BelbedorExtensibility
 
     public enum ObjectType
     {
-        SoftContentItem,
-        Folder
+        SoftContentItem
     }
 
     public delegate void ContextMenuClickHandler(object sender, BelbedorEventArgs e);
@@ -57,8 +56,7 @@ namespace BelbedorExtensibility
 
     public enum LibraryRefreshType
     {
-        Folder,
-        Library
+        Folder
     }
 
     public class LibraryRefreshArgs
@@ -68,8 +66,7 @@ namespace BelbedorExtensibility
 
     public enum RefreshType
     {
-        Properties,
-        Content
+        Properties
     }
 
     public class ObjectRefreshArgs

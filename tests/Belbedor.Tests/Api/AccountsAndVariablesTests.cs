@@ -36,12 +36,13 @@ namespace Belbedor.Tests.Api
                 Belbedor.API.Dto.UserAccount bob = accounts.CreateUser(new Belbedor.API.Dto.UserAccount { Name = "bob", Email = "bob@example.org", IsReviewer = true, IsAuthorInherited = true });
                 accounts.ChangePassword(bob.UserId, "secret");
                 accounts.SetUsersGroups(bob.UserId, new List<int> { writers.GroupId });
+                accounts.CreateUser(new Belbedor.API.Dto.UserAccount { Name = "carl" });
 
                 Belbedor.API.Dto.UserAccount read = accounts.GetUserByName("bob");
                 Assert.IsTrue(read.IsAuthorInherited);
                 Assert.IsTrue(read.IsAuthor);
                 Assert.IsTrue(read.IsReviewer);
-                CollectionAssert.AreEqual(new[] { "admin", "bob" }, accounts.GetUsers().Select(u => u.Name).ToList());
+                CollectionAssert.AreEqual(new[] { "admin admin@example.org", "bob bob@example.org", "carl " }, accounts.GetUsers().Select(u => u.Name + " " + u.Email).ToList());
                 Assert.AreEqual("Writers", accounts.GetUsersGroups(bob.UserId).Single().Name);
                 Assert.AreEqual("bob", accounts.GetGroupMembers(writers.GroupId).Single().Name);
                 MsTestHelper.AssertExceptionThrown<OperationException>(() => accounts.CreateUser(new Belbedor.API.Dto.UserAccount { Name = "bob" }));
@@ -86,10 +87,10 @@ namespace Belbedor.Tests.Api
 
                 Assert.AreEqual("Widget", variables.Get(70).Value);
 
-                variables.Assign(new Belbedor.API.Dto.VariableAssignment { ObjectId = 8, VariableId = 70, Value = "Gadget" });
+                variables.Assign(new Belbedor.API.Dto.VariableAssignment { ObjectId = 8, VariableId = 70, Value = "Smith & Sons" });
                 variables.AssignMultiple(new List<Belbedor.API.Dto.VariableAssignment> { new Belbedor.API.Dto.VariableAssignment { ObjectId = 9, VariableId = 70, Value = "Tool" } });
-                Assert.AreEqual("Gadget", variables.GetAssignment(8, 70).Value);
-                Assert.IsTrue(variables.CheckAssignmentExists(new Belbedor.API.Dto.VariableAssignment { ObjectId = 8, VariableId = 70, Value = "Gadget" }));
+                Assert.AreEqual("Smith & Sons", variables.GetAssignment(8, 70).Value);
+                Assert.IsTrue(variables.CheckAssignmentExists(new Belbedor.API.Dto.VariableAssignment { ObjectId = 8, VariableId = 70, Value = "Smith & Sons" }));
                 Assert.IsFalse(variables.CheckAssignmentExists(new Belbedor.API.Dto.VariableAssignment { ObjectId = 8, VariableId = 70, Value = "Other" }));
                 variables.SetAssignments(new List<Belbedor.API.Dto.VariableAssignment> { new Belbedor.API.Dto.VariableAssignment { ObjectId = 9, VariableId = 70, Value = "Kit" } });
                 Assert.AreEqual("Kit", variables.GetAssignments(9).Single().Value);
@@ -99,7 +100,7 @@ namespace Belbedor.Tests.Api
                 var topics = context.GetServiceInstance<Belbedor.API.Services.Topic>();
                 topics.SaveTopicTextFromXml(8, "<topic><p id=\"1\">Install &lt;Product&gt; now.</p></topic>");
                 int book = context.GetServiceInstance<Belbedor.API.Services.Book>().Create(new Belbedor.API.Dto.Book { Description = "Guide", FolderId = 2, TableOfContents = new List<BookTocEntry> { new BookTocEntry { ObjectId = 8 } } }).ObjectId;
-                StringAssert.Contains(topics.GetResolvedTopicTextXml(8, book), "Install Gadget now.");
+                StringAssert.Contains(topics.GetResolvedTopicTextXml(8, book), "Install Smith &amp; Sons now.");
             }
         }
 

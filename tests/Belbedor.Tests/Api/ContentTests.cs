@@ -36,6 +36,7 @@ namespace Belbedor.Tests.Api
                 Belbedor.API.Dto.Folder draft = folders.EnsureExists(guides.FolderId, "Drafts");
                 Assert.AreEqual(draft.FolderId, folders.EnsureExists(guides.FolderId, "Drafts").FolderId);
                 CollectionAssert.AreEqual(new[] { "Drafts" }, folders.GetChildren(guides.FolderId).Select(f => f.Name).ToList());
+                MsTestHelper.AssertExceptionThrown<UnexpectedException>(() => folders.Move(guides.FolderId, draft.FolderId));
                 CollectionAssert.AreEqual(new[] { 1, guides.FolderId, draft.FolderId }, folders.GetPathToFolder(draft.FolderId).ToList());
 
                 Assert.AreEqual(2, folders.Move(draft.FolderId, 2).ParentFolderId);
@@ -142,7 +143,8 @@ namespace Belbedor.Tests.Api
         {
             using (var library = new SampleLibrary())
             {
-                var hyperlinks = library.LoggedIn().GetServiceInstance<Hyperlink>();
+                var context = library.LoggedIn();
+                var hyperlinks = context.GetServiceInstance<Hyperlink>();
 
                 var link = hyperlinks.Create(new Belbedor.API.Dto.Hyperlink { Description = "More", FolderId = 2, TopicTargets = new List<int> { 9 }, WebTargets = new List<HyperlinkWebTarget> { new HyperlinkWebTarget { Url = "http://127.0.0.1/more", Description = "More" } } });
                 link.TopicTargets = new List<int> { 10 };
@@ -151,6 +153,8 @@ namespace Belbedor.Tests.Api
 
                 CollectionAssert.AreEqual(new[] { 10 }, read.TopicTargets.ToList());
                 Assert.AreEqual("http://127.0.0.1/more", read.WebTargets.Single().Url);
+                MsTestHelper.AssertExceptionThrown<UnexpectedException>(() => hyperlinks.Create(new Belbedor.API.Dto.Hyperlink { Description = "Broken", FolderId = 2, TopicTargets = new List<int> { 999 } }));
+                Assert.IsFalse(context.GetServiceInstance<ObjectCommon>().GetObjectsInFolder(2, ObjectListSort.ObjectId, SortDirection.Ascending).Any(o => o.Description == "Broken"));
             }
         }
     }

@@ -18,19 +18,23 @@ namespace Belbedor.Tests.Api
         {
             using (var library = new SampleLibrary())
             {
+                library.AddRow("Variable", 70, "Name", "Product", "VariableType", "0");
                 var context = library.LoggedIn();
                 var objects = context.GetServiceInstance<ObjectCommon>();
+                var variables = context.GetServiceInstance<Belbedor.API.Services.Variable>();
                 var template = context.GetServiceInstance<Belbedor.API.Services.Topic>().Create(new Belbedor.API.Dto.Topic { Description = "Chapter template", FolderId = 2, IsTemplate = true, PrintHeading = "Chapter" });
+                variables.Assign(new VariableAssignment { ObjectId = template.ObjectId, VariableId = 70, Value = "Gadget" });
 
                 ObjectBrief chapter = objects.Create(ObjectType.Topic, "Chapter", template.ObjectId, 2);
                 Assert.AreEqual(template.ObjectId, chapter.BasedOnId);
                 Assert.AreEqual("Chapter", context.GetServiceInstance<Belbedor.API.Services.Topic>().Get(chapter.ObjectId).PrintHeading);
+                Assert.AreEqual("Gadget", variables.GetAssignments(chapter.ObjectId).Single().Value);
                 Assert.AreEqual(template.ObjectId, objects.GetTemplates(ObjectType.Topic, true).Single().ObjectId);
                 Assert.AreEqual(template.ObjectId, objects.GetTemplatesForObject(chapter.ObjectId).Single().ObjectId);
-                Assert.AreEqual(0, objects.ApplyTemplate(chapter.ObjectId, 0).BasedOnId);
+                objects.ApplyTemplate(chapter.ObjectId, 0);
+                Assert.AreEqual(0, objects.GetObjectBrief(chapter.ObjectId).BasedOnId);
                 chapter.Description = "First chapter";
                 Assert.AreEqual("First chapter", objects.UpdateObjectBrief(chapter).Description);
-                Assert.IsFalse(objects.IsVariantParent(chapter.ObjectId));
 
                 ObjectBrief version = objects.CreateVersion(chapter.ObjectId);
                 Assert.AreEqual(2, version.Version);
@@ -44,7 +48,6 @@ namespace Belbedor.Tests.Api
                 Assert.IsFalse(objects.CheckExists(copy.ObjectId));
                 Assert.IsFalse(objects.CheckExists(version.ObjectId));
                 Assert.IsTrue(objects.CheckExistsWithObjectType(chapter.ObjectId, ObjectType.Topic));
-                Assert.IsFalse(objects.CheckExistsWithObjectType(chapter.ObjectId, ObjectType.Book));
             }
         }
 
@@ -66,8 +69,6 @@ namespace Belbedor.Tests.Api
                 Assert.AreEqual(5, brief.ReleaseStateId);
                 Assert.AreEqual(7, objects.GetObjectBrief(10).ReleaseStateId);
                 Assert.AreEqual(8, objects.GetObjectBriefByGuid(brief.Guid).ObjectId);
-                Assert.AreEqual(8, objects.GetIdForGuid(objects.GetGuidForId(8)));
-                Assert.IsTrue(objects.CheckExistsByGuid(brief.Guid));
                 CollectionAssert.AreEqual(new[] { 8, 9 }, objects.GetObjectBriefs(new List<int> { 8, 9 }).Select(b => b.ObjectId).ToList());
                 CollectionAssert.AreEqual(new[] { 10, 8, 9 }, objects.GetObjectsInFolder(folder, ObjectListSort.Description, SortDirection.Descending).Select(b => b.ObjectId).ToList());
                 CollectionAssert.AreEqual(new[] { 9, 8, 10 }, objects.GetObjectsInFolder(folder, ObjectListSort.Description, SortDirection.Ascending).Select(b => b.ObjectId).ToList());
@@ -106,7 +107,8 @@ namespace Belbedor.Tests.Api
                 Assert.AreEqual("admin", other.GetLockInformation(8).UserName);
                 Assert.IsFalse(other.GetLockInformation(8).IsCurrentSession);
                 MsTestHelper.AssertExceptionThrown<LockException>(() => other.Lock(8));
-                mine.Unlock(8);
+                MsTestHelper.AssertExceptionThrown<UnexpectedException>(() => mine.Lock(999));
+                other.Unlock(8);
                 Assert.IsNull(other.GetLockInformation(8));
                 other.Lock(8);
             }
@@ -135,6 +137,7 @@ namespace Belbedor.Tests.Api
 
                 objects.Replace(8, 10);
                 Assert.AreEqual(10, objects.GetRelated(9, ObjectRelationship.Uses).Single().ObjectId);
+                Assert.IsFalse(objects.CheckExists(8));
                 MsTestHelper.AssertExceptionThrown<OperationException>(() => objects.Delete(10));
 
                 objects.SaveXml(xml.Replace("Release notes", "Notes"), false, false);

@@ -99,13 +99,16 @@ namespace Belbedor.Tests.Api
             {
                 library.AddRow("Object", 60, "ObjectType", "STYLE", "ObjtGUID", "5f1d6a3c8e2b4d5f9a0b1c2d3e4f5a60", "Description", "Body Text", "FolderID", "2", "StyleType", "Paragraph", "IsDefault", "True", "FontName", "Arial", "FontSize", "10");
                 library.AddRow("Object", 61, "ObjectType", "STYLE", "ObjtGUID", "5f1d6a3c8e2b4d5f9a0b1c2d3e4f5a61", "Description", "Emphasis", "FolderID", "2", "StyleType", "Character", "Italic", "True");
+                library.AddRow("Object", 62, "ObjectType", "STYLE", "ObjtGUID", "5f1d6a3c8e2b4d5f9a0b1c2d3e4f5a62", "Description", "Secret", "FolderID", "1", "StyleType", "Character");
+                library.AddAuthor();
                 var styles = library.LoggedIn().GetServiceInstance<Style>();
 
                 Assert.AreEqual(60, styles.GetDefaultParagraphStyle().ObjectId);
                 Assert.AreEqual(61, styles.GetDefaultCharacterStyle().ObjectId);
                 string css = styles.GetStyleSheet();
                 // Every style gets its rule, also one that is normally left out of HTML.
-                Assert.AreEqual(2, css.Trim().Split('\n').Length);
+                Assert.AreEqual(3, css.Trim().Split('\n').Length);
+                Assert.AreEqual(2, library.LoggedInAs("anna").GetServiceInstance<Style>().GetStyleSheet().Trim().Split('\n').Length);
             }
         }
 
@@ -139,7 +142,7 @@ namespace Belbedor.Tests.Api
                 var context = library.LoggedIn();
                 var topics = context.GetServiceInstance<Belbedor.API.Services.Topic>();
                 topics.SaveTopicTextFromXml(8, "<topic><p id=\"1\">Close all programs before you install the product.</p></topic>");
-                topics.SaveTopicTextFromXml(9, "<topic><p id=\"1\">Close all programs before you install the product.</p><p id=\"2\">Open the settings.</p></topic>");
+                topics.SaveTopicTextFromXml(9, "<topic><p id=\"1\">Close all programs before you install the product.</p><p id=\"2\">Open the settings. <tref id=\"10\" /></p></topic>");
                 var xtend = context.GetServiceInstance<Xtend>();
 
                 XtendSuggestion suggestion = xtend.GetSuggestions("close programs before install").First();
@@ -150,6 +153,7 @@ namespace Belbedor.Tests.Api
                 Assert.AreNotEqual(string.Empty, xtend.GetParagraphHighlightColor("Close all programs before you install the product."));
                 Assert.AreEqual(string.Empty, xtend.GetParagraphHighlightColor("Nothing like it."));
                 StringAssert.Contains(xtend.GetTopicDetails(9, true).Html, "Open the settings.");
+                Assert.IsFalse(System.IO.File.Exists(library.FilePath + ".saving"));
             }
         }
     }

@@ -22,7 +22,7 @@ namespace Belbedor.Tests.Api
     {
         /// <summary>
         /// Review 80 of book 81 (topics 8 and 9), in progress, with the administrator as its
-        /// mandatory reviewer and editor: review data as a library holds it, licences taken.
+        /// mandatory reviewer and editor: review data as a library holds it.
         /// </summary>
         private static ApplicationContext WithReview(SampleLibrary library)
         {

@@ -18,7 +18,7 @@ namespace Belbedor.Framework.Util
 
         public string Format(string format, object arg, IFormatProvider formatProvider)
         {
-            if (format == null || format != FileSizeFormat || arg is string)
+            if (format != FileSizeFormat || arg is string)
             {
                 return DefaultFormat(format, arg, formatProvider);
             }

@@ -10,6 +10,7 @@ using Belbedor.API.Server;
 namespace Belbedor.API.Services.Reviewer
 {
     using UserAccount = BelbeDor.UserAccount;
+    using Data = BelbeDor.Data;
 
     [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single)]
     [APIService(Address = "ReviewOptions", Contract = typeof(IReviewOptions))]
@@ -82,7 +83,7 @@ namespace Belbedor.API.Services.Reviewer
             if (configuration is SqlServerLibraryConfiguration)
             {
                 SqlServerLibraryConfiguration sqlConfiguration = configuration as SqlServerLibraryConfiguration;
-                new_library.DatabaseType = BelbeDor.Data.DatabaseType.dbSQLServer;
+                new_library.DatabaseType = Data.DatabaseType.dbSQLServer;
 
                 new_library.SQLDatabase = sqlConfiguration.Database;
                 new_library.SQLServer = sqlConfiguration.Server;

@@ -699,11 +699,9 @@ namespace Belbedor.API
                         // This is only done when displaying to the user!
                         case TextTagType.File:
 
-                            // String.Replace swaps every occurrence of the placeholder character
-                            // in one call. If several File tags are present, the first one
-                            // processed replaces them all, and later File tags then find nothing
-                            // left to replace.
-                            suggestion.Text = suggestion.Text.Replace("\x10", string.Format("<File Object Code {0} >", tag.ObjectID));
+                            // Each tag replaces the first placeholder character left, so several
+                            // File tags each show their own object.
+                            suggestion.Text = ReplaceFirst(suggestion.Text, "\x10", string.Format("<File Object Code {0} >", tag.ObjectID));
                             break;
 
                         case TextTagType.Topic:
@@ -711,7 +709,7 @@ namespace Belbedor.API
                             // Works the same way as the File case, using its own placeholder
                             // character, so File and Topic placeholders are handled independently.
                             // Tag types other than File and Topic leave the text unchanged.
-                            suggestion.Text = suggestion.Text.Replace("\x11", string.Format("<Embedded Topic Code {0} >", tag.ObjectID));
+                            suggestion.Text = ReplaceFirst(suggestion.Text, "\x11", string.Format("<Embedded Topic Code {0} >", tag.ObjectID));
                             break;
                     }
                 }
@@ -721,6 +719,12 @@ namespace Belbedor.API
                 // change the display text. An empty collection leaves the text as stored.
                 break;
             }
+        }
+
+        private static string ReplaceFirst(string text, string placeholder, string replacement)
+        {
+            int index = text.IndexOf(placeholder, StringComparison.Ordinal);
+            return index < 0 ? text : text.Remove(index, placeholder.Length).Insert(index, replacement);
         }
     }
 }

@@ -47,7 +47,10 @@ namespace Belbedor.API
             try
             {
                 var isReadOnly = false;
-                library.OpenLibrary(ref isReadOnly);
+                if (!library.OpenLibrary(ref isReadOnly))
+                {
+                    return false;
+                }
                 library.CloseLibrary(true, true);
             }
             catch (Exception ex)

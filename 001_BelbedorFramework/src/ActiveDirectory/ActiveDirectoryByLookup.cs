@@ -91,11 +91,13 @@ namespace Belbedor.Framework.ActiveDirectory
 			if (!authenticate)
 			{
 				_logger.Debug("Active Directory Lookup: Authentication failed for " + userIdentity);
+				foundUser.Close();
 				throw new AuthenticationFailedException();
 			}
 			
 			//get groups the user is a member of
 			roles = GetUserGroups(ldapDomain, domain, foundUser);
+			foundUser.Close();
 			
 			if (roles == null || roles.Count == 0)
 			{
@@ -225,6 +227,11 @@ namespace Belbedor.Framework.ActiveDirectory
 				ldapDomain = tmpldapDomain.ToString();
 			}
 			catch (DirectoryServicesCOMException e)
+			{
+				_logger.Error(e.Message, e);
+				return null;
+			}
+			catch (ActiveDirectoryObjectNotFoundException e)
 			{
 				_logger.Error(e.Message, e);
 				return null;

@@ -31,6 +31,8 @@ namespace Belbedor.Framework.Logging
 
 		private static Dictionary<System.Type, Logger> _loggers = null;
 
+		private static readonly object _loggersLock = new object();
+
 		private static LoggingConfig _loggingConfig = null;
 
 		private static LogLevel _globalLogLevel = LogLevel.Fatal;
@@ -121,17 +123,20 @@ namespace Belbedor.Framework.Logging
 		}
 
 		/// <summary>
-		/// Creates one Logger per type and reuses it. The dictionary is not locked, so concurrent
-		/// first calls can race.
+		/// Creates one Logger per type and reuses it. The dictionary is locked, so concurrent first
+		/// calls get the same Logger.
 		/// </summary>
 		public static Logger GetLogger(System.Type type)
 		{
-			if (!_loggers.ContainsKey(type))
+			lock (_loggersLock)
 			{
-				_loggers[type] = new Logger(type);
-			}
+				if (!_loggers.ContainsKey(type))
+				{
+					_loggers[type] = new Logger(type);
+				}
 
-			return _loggers[type];
+				return _loggers[type];
+			}
 		}
 
 		/// <summary>

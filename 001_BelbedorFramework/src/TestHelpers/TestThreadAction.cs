@@ -27,6 +27,7 @@ namespace Belbedor.Framework.TestHelpers
 
         public bool IsComplete { get; set; }
         public object Result { get; private set; }
+        public Exception Exception { get; set; }
 
         public void Do()
         {

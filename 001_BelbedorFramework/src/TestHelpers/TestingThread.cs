@@ -16,6 +16,7 @@ namespace Belbedor.Framework.TestHelpers
         {
             _testActions = new List<TestThreadAction>();
             _thread = new Thread(() => Main());
+            _thread.IsBackground = true;
 
             Status = TestingThreadStatus.Created;
         }
@@ -62,10 +63,13 @@ namespace Belbedor.Framework.TestHelpers
 
             while (waitList.Count < _testActions.Count)
             {
-                foreach (var testAction in _testActions)
+                lock (_testActions)
                 {
-                    if (testAction.IsComplete && !waitList.Contains(testAction))
-                        waitList.Add(testAction);
+                    foreach (var testAction in _testActions)
+                    {
+                        if (testAction.IsComplete && !waitList.Contains(testAction))
+                            waitList.Add(testAction);
+                    }
                 }
             }
         }
@@ -79,12 +83,19 @@ namespace Belbedor.Framework.TestHelpers
                 lock (_testActions)
                 {
                     // Actions added while the lock is held wait for the next pass; each runs at
-                    // most once.
+                    // most once. An action that throws keeps its exception and still completes.
                     for (var i = 0; i < _testActions.Count; i++)
                     {
                         if (!_testActions[i].IsComplete)
                         {
-                            _testActions[i].Do();
+                            try
+                            {
+                                _testActions[i].Do();
+                            }
+                            catch (Exception e)
+                            {
+                                _testActions[i].Exception = e;
+                            }
                             _testActions[i].IsComplete = true;
                         }
                     }

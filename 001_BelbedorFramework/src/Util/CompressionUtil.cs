@@ -22,22 +22,23 @@ namespace Belbedor.Framework.Util
             if (!File.Exists(path))
                 throw new FileNotFoundException("File to compress not found.", path);
 
-            ZipOutputStream stream = new ZipOutputStream(File.Create(destination));
-            stream.SetLevel(ZipCompressionLevel);
-            stream.SetComment(string.Empty);
+            using (ZipOutputStream stream = new ZipOutputStream(File.Create(destination)))
+            {
+                stream.SetLevel(ZipCompressionLevel);
+                stream.SetComment(string.Empty);
 
-            var fileStream = File.OpenRead(path);
-            byte[] buffer = new byte[fileStream.Length];
-            fileStream.Read(buffer, 0, buffer.Length);
-            fileStream.Close();
+                var fileStream = File.OpenRead(path);
+                byte[] buffer = new byte[fileStream.Length];
+                fileStream.Read(buffer, 0, buffer.Length);
+                fileStream.Close();
 
-            ZipEntry entry = new ZipEntry(Path.GetFileName(path));
-            entry.Size = buffer.Length;
+                ZipEntry entry = new ZipEntry(Path.GetFileName(path));
+                entry.Size = buffer.Length;
 
-            stream.PutNextEntry(entry);
-            stream.Write(buffer, 0, buffer.Length);
-            stream.Finish();
-            stream.Close();
+                stream.PutNextEntry(entry);
+                stream.Write(buffer, 0, buffer.Length);
+                stream.Finish();
+            }
         }
 
         /// <summary>
@@ -145,7 +146,7 @@ namespace Belbedor.Framework.Util
 
             if (!string.IsNullOrEmpty(encodingsAccepted))
             {
-                if (encodingsAccepted.Contains("gzip") || encodingsAccepted.Contains("deflate"))
+                if (encodingsAccepted.Contains("gzip"))
                 {
                     return true;
                 }

@@ -23,6 +23,8 @@ namespace Belbedor.Framework.Util
             MemoryStream memoryStream = new MemoryStream();
 
             scaledImage.Save(memoryStream, outputFormat);
+            scaledImage.Dispose();
+            imgToResize.Dispose();
 
             return memoryStream.ToArray();
         }
@@ -32,12 +34,14 @@ namespace Belbedor.Framework.Util
         /// </summary>
         public static Byte[] ResizeImageFromFile(string path, Size size)
         {
-            Image imgToResize = Image.FromFile(path);
+            Image original = Image.FromFile(path);
 
-            imgToResize = ResizeImage(imgToResize, size);
+            Image imgToResize = ResizeImage(original, size);
 
             ImageConverter converter = new ImageConverter();
             var output = (Byte[])converter.ConvertTo(imgToResize, typeof(Byte[]));
+            imgToResize.Dispose();
+            original.Dispose();
 
 
             return output;

@@ -393,11 +393,11 @@ namespace Belbedor.Framework.Util
         [Flags]
         public enum NormaliseOptions
         {
-            All = 0x00000003,
+            All = 0x00000007,
             LowercaseElementNames = 0x00000000,
             LowercaseAttributeNames = 0x00000001,
             LowercaseAttributeValues = 0x00000002,
-            ReorderAttributes = 0x00000003
+            ReorderAttributes = 0x00000004
         }
     }
 }

@@ -59,17 +59,25 @@ namespace Belbedor.API.Business
                 throw new IdentifierException(errors[1]);
             }
 
-            foreach (int objectId in objectIds)
+            try
             {
-                // Objects already locked by this session are left alone and are not unlocked on
-                // Dispose, so a lock held by the caller survives this scope.
-                if (!_service.Library.Locking.IsObjectLockedByCurrentSession(objectId))
+                foreach (int objectId in objectIds)
                 {
-                    _objectCommonService.Lock(objectId);
-                    // Recorded only after Lock succeeds; if a later Lock throws, the constructor
-                    // fails and the locks already taken are not released.
-                    _objectIdsLockedImplicitly.Add(objectId);
-                }   
+                    // Objects already locked by this session are left alone and are not unlocked on
+                    // Dispose, so a lock held by the caller survives this scope.
+                    if (!_service.Library.Locking.IsObjectLockedByCurrentSession(objectId))
+                    {
+                        _objectCommonService.Lock(objectId);
+                        // Recorded only after Lock succeeds; if a later Lock throws, the locks
+                        // already taken are released before the constructor fails.
+                        _objectIdsLockedImplicitly.Add(objectId);
+                    }   
+                }
+            }
+            catch
+            {
+                Dispose();
+                throw;
             }
         }
 

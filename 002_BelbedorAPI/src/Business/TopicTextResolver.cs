@@ -283,19 +283,16 @@ namespace Belbedor.API.Business
 
                 foreach (int targetTopicId in targetTopicIds)
                 {
-                    // Attribute names must be unique on an element, so appending a second "topic"
-                    // attribute replaces the first and only the last target remains; the same
-                    // applies to "url".
-                    XmlAttribute topicIdAttribute = childNode.OwnerDocument.CreateAttribute("topic");
-                    topicIdAttribute.Value = targetTopicId.ToString();
-                    childNode.Attributes.Append(topicIdAttribute);
+                    // Attribute names must be unique on an element, so a second target is added to
+                    // the same "topic" attribute, separated by a space; the same applies to "url".
+                    XmlAttribute topicIdAttribute = childNode.Attributes["topic"] ?? childNode.Attributes.Append(childNode.OwnerDocument.CreateAttribute("topic"));
+                    topicIdAttribute.Value = (topicIdAttribute.Value + " " + targetTopicId.ToString()).Trim();
                 }
 
                 foreach (string url in urls)
                 {
-                    XmlAttribute urlAttribute = childNode.OwnerDocument.CreateAttribute("url");
-                    urlAttribute.Value = url;
-                    childNode.Attributes.Append(urlAttribute);
+                    XmlAttribute urlAttribute = childNode.Attributes["url"] ?? childNode.Attributes.Append(childNode.OwnerDocument.CreateAttribute("url"));
+                    urlAttribute.Value = (urlAttribute.Value + " " + url).Trim();
                 }
             }
         }

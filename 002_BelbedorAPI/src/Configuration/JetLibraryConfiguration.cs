@@ -110,11 +110,12 @@ namespace Belbedor.API.Configuration
 
       try
       {
-        // Attributes are read before Read(), which moves the reader off the Library element.
+        // Attributes are read before Skip(), which moves the reader past the Library element,
+        // its end tag included.
         this.Alias = reader[XmlAttributeNames.Alias];
         this.Path = reader[XmlAttributeNames.Path];
 
-        reader.Read();
+        reader.Skip();
 
         // Invalid configurations are refused during load; the ConfigurationException is wrapped in
         // a SerializationException by the catch below.

@@ -93,8 +93,8 @@ namespace Belbedor.API.Configuration
                 throw new ArgumentOutOfRangeException("libraryConfiguration.Alias", String.Format(CultureInfo.InvariantCulture, "Library alias \"{0}\" already exists so can't be added.", libraryConfiguration.Alias));
 
             _libraryConfigurations.Add(libraryConfiguration.Alias, libraryConfiguration);
-            // The subscription lets a rename on the item re-key this list. Remove unsubscribes,
-            // but Clear does not, so cleared items still call back into this list.
+            // The subscription lets a rename on the item re-key this list. Remove and Clear
+            // unsubscribe.
             libraryConfiguration.AliasChanging += libraryConfiguration_AliasChanging;
         }
 
@@ -114,6 +114,10 @@ namespace Belbedor.API.Configuration
 
         public void Clear()
         {
+            foreach (LibraryConfigurationBase libraryConfiguration in _libraryConfigurations.Values)
+            {
+                libraryConfiguration.AliasChanging -= libraryConfiguration_AliasChanging;
+            }
             _libraryConfigurations.Clear();
         }
 
@@ -151,7 +155,7 @@ namespace Belbedor.API.Configuration
             if (!_libraryConfigurations.ContainsKey(oldAlias))
                 throw new ArgumentOutOfRangeException("oldAlias", String.Format(CultureInfo.InvariantCulture, "Specified library alias \"{0}\" doesn't exist.", oldAlias));
 
-            if (_libraryConfigurations.ContainsKey(newAlias))
+            if (_libraryConfigurations.ContainsKey(newAlias) && !string.Equals(oldAlias, newAlias, StringComparison.InvariantCultureIgnoreCase))
                 throw new ArgumentOutOfRangeException("newAlias", String.Format(CultureInfo.InvariantCulture, "Specified library alias \"{0}\" already exists in list.", newAlias));
 
             LibraryConfigurationBase libraryConfiguration = _libraryConfigurations[oldAlias];

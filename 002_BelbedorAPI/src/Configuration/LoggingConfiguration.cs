@@ -75,6 +75,7 @@ namespace Belbedor.API.Configuration
                 // sibling after the reader's current position.
                 if (reader.MoveToContent() == XmlNodeType.Element && reader.LocalName == XmlElementNames.Logging)
                 {
+                    int depth = reader.Depth;
                     if (reader.ReadToDescendant(XmlElementNames.TraceLog))
                     {
                         // A missing Level attribute gives null, which throws in ParseLogLevel and
@@ -85,8 +86,13 @@ namespace Belbedor.API.Configuration
                     {
                         this.FileLogLevel = ParseLogLevel(reader[XmlAttributeNames.Level]);
                     }
+                    // Climbs back to the Logging element's end tag.
+                    while (reader.Depth > depth)
+                    {
+                        reader.Read();
+                    }
                 }
-                // Advances past the current node so the outer serializer can continue reading.
+                // Advances past the Logging element so the outer serializer can continue reading.
                 reader.Read();
             }
             catch

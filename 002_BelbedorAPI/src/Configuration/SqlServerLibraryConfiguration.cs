@@ -212,9 +212,9 @@ namespace Belbedor.API.Configuration
                 TrustedConnection = bool.Parse(reader[XmlAttributeNames.TrustedConnection]);
                 LoginID = reader[XmlAttributeNames.LoginID];
                 Password = reader[XmlAttributeNames.Password];
-                // This moves the reader past the Library element, so the caller can go on with the
-                // next sibling.
-                reader.Read();
+                // This moves the reader past the Library element, its end tag included, so the
+                // caller can go on with the next sibling.
+                reader.Skip();
 
                 // Validate is inherited. Its ConfigurationException is caught below and wrapped
                 // like every other read failure.

@@ -9,6 +9,12 @@ namespace Belbedor.API.Dto
     public enum FileHelpBitmapAlignment
     {
         /// <summary>
+        /// None, as a new File has it
+        /// </summary>
+        [EnumMember]
+        None = 0,
+
+        /// <summary>
         /// Text Character
         /// </summary>
         [EnumMember]

@@ -8,6 +8,12 @@ namespace Belbedor.API.Dto
 	public enum FileLabelType
 	{
         /// <summary>
+        /// None, as a new File has it
+        /// </summary>
+        [EnumMember]
+        None = 0,
+
+        /// <summary>
         /// Equation Label
         /// </summary>
         [EnumMember]

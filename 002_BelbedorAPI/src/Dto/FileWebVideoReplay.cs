@@ -12,8 +12,9 @@ namespace Belbedor.API.Dto
     public enum FileWebVideoReplay
     {
         /// <summary>
-        /// No member has 0, so a default-initialized value matches neither named option.
+        /// None is 0, the value a new File has.
         /// </summary>
+        [EnumMember] None = 0,
         [EnumMember] Continuous = 1,
         [EnumMember] Specific = 2,
     }

@@ -28,9 +28,8 @@ namespace Belbedor.API.Dto
         [EnumMember] ChangePermission = 256,
         [EnumMember] ModifyFolders = 512,
         /// <summary>
-        /// 1023 sets bits 0 through 9. That covers every flag from List (2) to ModifyFolders (512),
-        /// plus bit 0.
+        /// 1022 sets bits 1 through 9, every flag from List (2) to ModifyFolders (512).
         /// </summary>
-        [EnumMember] All = 1023
+        [EnumMember] All = 1022
     }
 }

@@ -66,6 +66,7 @@ namespace Belbedor.API.Exceptions
         public ValidationException(string message)
             : base(message)
         {
+            FaultDetail = new ValidationFaultDetail();
         }
 
         public ValidationException(string fieldName, string value)

@@ -100,9 +100,11 @@ namespace Belbedor.API.Security
                 AuthenticatedLibraryCacheEntry removedEntry = _cache[keyToExpire];
                 _cache.Remove(keyToExpire);
                 _cacheExpiryTimes.Remove(keyToExpire);
-                // The callback is invoked without a null check, so CacheItemExpired must be
-                // assigned before any entry can expire or this throws NullReferenceException.
-                CacheItemExpired(keyToExpire, removedEntry);
+                // The callback may be unassigned, as the interface allows.
+                if (CacheItemExpired != null)
+                {
+                    CacheItemExpired(keyToExpire, removedEntry);
+                }
                 
             }
         }

@@ -133,8 +133,8 @@ namespace Belbedor.API.Security
 
         /// <summary>
         /// Token layout: alias|domain|user|password|type letter|module number. For example,
-        /// "lib||bob|pw|b|1". A separator character inside any field would shift the fields when
-        /// the token is parsed.
+        /// "lib||bob|pw|b|1". A password holding the separator is joined back when the token is
+        /// parsed, as the type and module are always the last two fields.
         /// </summary>
         public string GetAuthToken(string encryptKey)
         {
@@ -157,6 +157,12 @@ namespace Belbedor.API.Security
             {
                 decryptedToken = CryptoUtil.Decrypt(authToken, encryptKey);
                 fields = new List<string>(decryptedToken.Split(AUTH_TOKEN_SEPARATOR));
+                // More than 6 fields: the password held the separator.
+                if (fields.Count > 6)
+                {
+                    fields[3] = string.Join(AUTH_TOKEN_SEPARATOR.ToString(), fields.GetRange(3, fields.Count - 5));
+                    fields.RemoveRange(4, fields.Count - 6);
+                }
                 // A 4-field token has no domain, so an empty domain is put at index 1.
                 if (fields.Count == 4)
                 {

@@ -271,9 +271,9 @@ namespace Belbedor.API.Server
                 endpointTypestring = GetEndpointTypeString(endpointType);
                 endpointNode = endpointsNode.SelectSingleNode(string.Format("{0}[@{1}=\"{2}\"]", XmlElementNames.Endpoint, XmlAttributeNames.Type, endpointTypestring));
                 XmlUtil.SetAttributeValue(XmlAttributeNames.Enabled, Endpoints[endpointType].IsEnabled, endpointNode);
-                // Secure is written only when true, so a Secure="true" already in the file is
-                // never cleared to false.
-                if (Endpoints[endpointType].IsSecure)
+                // Secure is written when true, or when the file already has it, so a
+                // Secure="true" there is cleared to false.
+                if (Endpoints[endpointType].IsSecure || endpointNode.Attributes[XmlAttributeNames.Secure] != null)
                 {
                     XmlUtil.SetAttributeValue(XmlAttributeNames.Secure, Endpoints[endpointType].IsSecure, endpointNode);
                 }
@@ -297,9 +297,9 @@ namespace Belbedor.API.Server
                 node.InnerText = CookieDomain;
             }
 
-            // Save only adds this element, even when one already exists, and never removes it, so
-            // turning the flag off is not saved.
-            if (RequiresApiToken)
+            // Save adds this element when the file lacks it, and never removes it, so turning the
+            // flag off is not saved.
+            if (RequiresApiToken && doc.DocumentElement[XmlElementNames.RequiresApiToken] == null)
             {
                 XmlUtil.CreateChildElement(doc.DocumentElement, XmlElementNames.RequiresApiToken);
             }

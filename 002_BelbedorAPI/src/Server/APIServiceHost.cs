@@ -100,7 +100,8 @@ namespace Belbedor.API.Server
 
                     // Allow service Meta-data download via HTTP GET.
                     ServiceMetadataBehavior serviceMetadataBehavior = new ServiceMetadataBehavior();
-                    serviceMetadataBehavior.HttpGetEnabled = true;
+                    serviceMetadataBehavior.HttpGetEnabled = httpBaseAddress.Scheme == "http";
+                    serviceMetadataBehavior.HttpsGetEnabled = httpBaseAddress.Scheme == "https";
                     Description.Behaviors.Add(serviceMetadataBehavior);
                     _logger.Info("Creating Metadata Exchange endpoint.");
                 }
@@ -137,12 +138,12 @@ namespace Belbedor.API.Server
             var debug = Description.Behaviors.Find<ServiceDebugBehavior>();
             if (debug == null)
             {
-                debug = new ServiceDebugBehavior() { IncludeExceptionDetailInFaults = true };
+                debug = new ServiceDebugBehavior() { IncludeExceptionDetailInFaults = false };
                 Description.Behaviors.Add(debug);
             }
             else
             {
-                debug.IncludeExceptionDetailInFaults = true;
+                debug.IncludeExceptionDetailInFaults = false;
             }
             // Set default namespace.
             Description.Namespace = "http://belbedor.api";

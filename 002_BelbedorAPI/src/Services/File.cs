@@ -104,8 +104,8 @@ namespace Belbedor.API.Services
             {
                 using (new ImplicitObjectLocker(this, file.ObjectId))
                 {
-                    EnsurePermissions(file.FolderId, file.ReleaseStateId, Belbedor.API.Dto.Permission.Write);
                     BelbeDor.File afile = new BelbeDor.File(Library, file.ObjectId);
+                    EnsurePermissions(afile.FolderID, afile.StateID, Belbedor.API.Dto.Permission.Write);
                     CoreObjectFactory.SetFileProperties(afile, file, false);
 
                     if (afile.BasedOn != file.BasedOnId)
@@ -222,27 +222,29 @@ namespace Belbedor.API.Services
 
             BelbeDor.File file = new BelbeDor.File(Library, fileId);
             EnsurePermissions(file.FolderID, file.StateID, Belbedor.API.Dto.Permission.Read);
-            var stream = GetContentForOutput(file, output);
-            if ((width > 0 && height > 0) || isConvert)
+            using (var stream = GetContentForOutput(file, output))
             {
-                string width2 = String.Empty;
-                string height2 = String.Empty;
-                if (width > 0 && height > 0)
+                if ((width > 0 && height > 0) || isConvert)
                 {
-                    width2 = width.ToString(CultureInfo.InvariantCulture) + "px";
-                    height2 = height.ToString(CultureInfo.InvariantCulture) + "px";
+                    string width2 = String.Empty;
+                    string height2 = String.Empty;
+                    if (width > 0 && height > 0)
+                    {
+                        width2 = width.ToString(CultureInfo.InvariantCulture) + "px";
+                        height2 = height.ToString(CultureInfo.InvariantCulture) + "px";
+                    }
+
+                    string ext = (isConvert ? file.EmbeddedPictureExt : string.Empty);
+                    // ReSharper disable CoVariantArrayConversion
+                    MemoryStream resultStream = LeadToolFunctions.CreatePreviewImage(GetMemoryStream(stream), ext, width2, height2);
+                    // ReSharper restore CoVariantArrayConversion
+                    if (resultStream.CanSeek)
+                        resultStream.Seek(0, SeekOrigin.Begin);
+
+                    return ReadStream(resultStream);
                 }
-
-                string ext = (isConvert ? file.EmbeddedPictureExt : string.Empty);
-                // ReSharper disable CoVariantArrayConversion
-                MemoryStream resultStream = LeadToolFunctions.CreatePreviewImage(GetMemoryStream(stream), ext, width2, height2);
-                // ReSharper restore CoVariantArrayConversion
-                if (resultStream.CanSeek)
-                    resultStream.Seek(0, SeekOrigin.Begin);
-
-                return ReadStream(resultStream);
+                return ReadStream(stream);
             }
-            return ReadStream(stream);
         }
 
         private Stream GetContentForOutput(BelbeDor.File file, Belbedor.API.Dto.OutputType output)

@@ -982,6 +982,8 @@ namespace Belbedor.API.Services
             ValidateMethodCall(AccessType.None);
             try
             {
+                this.EnsurePermissionsForObject(objectId, Permission.Read);
+
                 BelbeDor.History history = new BelbeDor.History(Library);
                 history.ObjectID = objectId;
                 history.GUID = Library.GetGUIDFromObjectID(objectId);

@@ -122,9 +122,8 @@ namespace Belbedor.API.Services
             try
             {
                 Belbedor.API.Dto.ReleaseState releaseState = Get(releaseStateId);
-                // If Get returns null (the NoReleaseStateId case), this throws
-                // NullReferenceException, which is then wrapped.
-                return releaseState.Guid;
+                // Get returns null for NoReleaseStateId, which has no guid of its own.
+                return releaseState == null ? Guid.Empty : releaseState.Guid;
             }
             catch (Exception ex)
             {

@@ -26,37 +26,42 @@ namespace Belbedor.API.Services
 		{
 			//NOTE: Services must be a singleton! Watch out for instance state.
 			Type type = typeof(TService);
-			// The check and the insert are not locked, so concurrent first calls may each build an
-			// instance, with the last one stored.
-			if (_serviceInstanceCache.ContainsKey(type) == false)
+			// The check and the insert are locked, so concurrent first calls share one instance.
+			lock (_serviceInstanceCache)
 			{
-				TService instance = new TService();
-				instance.Authentication = _authentication;
-				instance.Cache = _cache;
-				instance.IsReadOnlyMode = _isReadOnlyMode;
-				instance.ServiceFactory = this;
-				_serviceInstanceCache[type] = instance;
+				if (_serviceInstanceCache.ContainsKey(type) == false)
+				{
+					TService instance = new TService();
+					instance.Authentication = _authentication;
+					instance.Cache = _cache;
+					instance.IsReadOnlyMode = _isReadOnlyMode;
+					instance.ServiceFactory = this;
+					_serviceInstanceCache[type] = instance;
+				}
+				return (TService) _serviceInstanceCache[type];
 			}
-			return (TService) _serviceInstanceCache[type];
 		}
 
 		public ServiceBase GetServiceInstance(Type serviceType)
 		{
 			//NOTE: Services must be a singleton! Watch out for instance state.
-			if (_serviceInstanceCache.ContainsKey(serviceType) == false)
+			lock (_serviceInstanceCache)
 			{
-				// Casting with as turns a type outside ServiceBase into null, which is then
-				// reported as an argument error.
-				var instance = Activator.CreateInstance(serviceType) as ServiceBase;
-				if (instance == null)
-					throw new ArgumentException("Supplied service type must inherit from ServiceBase.", "serviceType");
-				instance.Authentication = _authentication;
-				instance.Cache = _cache;
-				instance.IsReadOnlyMode = _isReadOnlyMode;
-				instance.ServiceFactory = this;
-				_serviceInstanceCache[serviceType] = instance;
+				if (_serviceInstanceCache.ContainsKey(serviceType) == false)
+				{
+					// Casting with as turns a type outside ServiceBase into null, which is then
+					// reported as an argument error.
+					var instance = Activator.CreateInstance(serviceType) as ServiceBase;
+					if (instance == null)
+						throw new ArgumentException("Supplied service type must inherit from ServiceBase.", "serviceType");
+					instance.Authentication = _authentication;
+					instance.Cache = _cache;
+					instance.IsReadOnlyMode = _isReadOnlyMode;
+					instance.ServiceFactory = this;
+					_serviceInstanceCache[serviceType] = instance;
+				}
+				return _serviceInstanceCache[serviceType];
 			}
-			return _serviceInstanceCache[serviceType];
 		}
 
 		private Security.IAuthentication _authentication;

@@ -91,7 +91,7 @@ namespace SyncHeadings
         public string LogFileName
         {
             get { return logFileName; }
-            set { logFileName = value; }
+            set { logFileName = value; logger = new LoggerWrapper(loggerName, this.nlogConfigFileName, this.logFileName); }
         }
         /// <summary>
         /// LogMessageHeadingMatchesDescription
@@ -139,7 +139,7 @@ namespace SyncHeadings
         public string NlogConfigFileName
         {
             get { return nlogConfigFileName; }
-            set { nlogConfigFileName = value; }
+            set { nlogConfigFileName = value; logger = new LoggerWrapper(loggerName, this.nlogConfigFileName, this.logFileName); }
         }
         #endregion
         #region Methods

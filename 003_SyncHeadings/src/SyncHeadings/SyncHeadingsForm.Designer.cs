@@ -502,6 +502,8 @@ namespace SyncHeadings
             if (e.Error != null)
             {
                 this.logger.WriteLog(NLog.LogLevel.Error, PluginLogger.LogEventType.OperationFailed, this.aitArgs.Username, null, string.Empty, e.Error.Message);
+                MessageBox.Show(e.Error.Message, this.errorDialogTitle, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                this.enableDisableControls(true);
             }
             else if (e.Cancelled == true)
             {

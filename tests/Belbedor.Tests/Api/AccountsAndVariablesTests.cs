@@ -121,6 +121,8 @@ namespace Belbedor.Tests.Api
                 Assert.IsTrue(context.GetServiceInstance<ObjectCommon>().IsVariantParent(8));
                 Assert.AreEqual(8, context.GetServiceInstance<ObjectCommon>().GetObjectsInFolder(2, ObjectListSort.ObjectId, SortDirection.Ascending).Single(b => b.ObjectId == variant.ObjectId).VariantParentId);
                 Assert.AreEqual("Linux", variables.GetVariantCriteria(variant.ObjectId).Single().Value);
+                ObjectBrief variantOfVariant = variables.CreateVariant(variant.ObjectId, new List<Belbedor.API.Dto.VariableAssignment> { new Belbedor.API.Dto.VariableAssignment { VariableId = 71, Value = "Debian" } });
+                Assert.AreEqual(variant.ObjectId, context.GetServiceInstance<ObjectCommon>().GetObjectsInFolder(2, ObjectListSort.Description, SortDirection.Ascending).Single(b => b.ObjectId == variantOfVariant.ObjectId).VariantParentId);
                 MsTestHelper.AssertExceptionThrown<OperationException>(() => variables.CreateVariant(8, linux));
                 int book = context.GetServiceInstance<Belbedor.API.Services.Book>().Create(new Belbedor.API.Dto.Book { Description = "Guide", FolderId = 2, TableOfContents = new List<BookTocEntry> { new BookTocEntry { ObjectId = 8 } } }).ObjectId;
                 Assert.AreEqual(71, variables.GetVariantCriteriaToAssignForPublishing(book, 90).Single().VariableId);

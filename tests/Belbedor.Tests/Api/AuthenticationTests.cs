@@ -55,8 +55,11 @@ namespace Belbedor.Tests.Api
         {
             using (var library = new SampleLibrary())
             {
-                var authentication = new ApplicationContext(library.Libraries).GetServiceInstance<Authentication>();
-                string token = authentication.Login(SampleLibrary.Alias, "admin", "admin").Token;
+                var context = new ApplicationContext(library.Libraries);
+                var authentication = context.GetServiceInstance<Authentication>();
+                authentication.Login(SampleLibrary.Alias, "admin", "admin");
+                context.GetServiceInstance<Belbedor.API.Services.UserAccount>().ChangePassword(3, "ad|min");
+                string token = authentication.Login(SampleLibrary.Alias, "admin", "ad|min").Token;
                 authentication.Logout();
 
                 LoginResponse response = authentication.Login(token);

@@ -113,8 +113,11 @@ namespace Belbedor.Tests.Api
                 files.Update(file);
 
                 Assert.AreEqual("Company logo", files.Get(file.ObjectId).Description);
+                new System.Runtime.Serialization.DataContractSerializer(typeof(Belbedor.API.Dto.File)).WriteObject(Stream.Null, files.Get(file.ObjectId));
                 CollectionAssert.AreEqual(picture, files.GetSourceContent(file.ObjectId, OutputType.Print));
                 CollectionAssert.AreEqual(picture, files.GetSourceContent(file.ObjectId, OutputType.Help));
+                // The linked file is closed again after its content is read.
+                System.IO.File.Open(Path.Combine(library.Folder, "help.png"), FileMode.Open, FileAccess.ReadWrite, FileShare.None).Close();
                 using (var converted = Image.FromStream(new MemoryStream(files.GetConvertedContent(file.ObjectId, OutputType.Print))))
                 {
                     Assert.AreEqual(ImageFormat.Png, converted.RawFormat);
@@ -153,6 +156,11 @@ namespace Belbedor.Tests.Api
 
                 CollectionAssert.AreEqual(new[] { 10 }, read.TopicTargets.ToList());
                 Assert.AreEqual("http://127.0.0.1/more", read.WebTargets.Single().Url);
+                link.TopicTargets = new List<int> { 9, 10 };
+                hyperlinks.Update(link);
+                context.GetServiceInstance<Topic>().SaveTopicTextFromXml(8, "<topic><p id=\"1\"><href id=\"" + link.ObjectId + "\">More</href></p></topic>");
+                int book = context.GetServiceInstance<Book>().Create(new Belbedor.API.Dto.Book { Description = "Guide", FolderId = 2, TableOfContents = new List<BookTocEntry> { new BookTocEntry { ObjectId = 8 } } }).ObjectId;
+                StringAssert.Contains(context.GetServiceInstance<Topic>().GetResolvedTopicTextXml(8, book), "topic=\"9 10\"");
                 MsTestHelper.AssertExceptionThrown<UnexpectedException>(() => hyperlinks.Create(new Belbedor.API.Dto.Hyperlink { Description = "Broken", FolderId = 2, TopicTargets = new List<int> { 999 } }));
                 Assert.IsFalse(context.GetServiceInstance<ObjectCommon>().GetObjectsInFolder(2, ObjectListSort.ObjectId, SortDirection.Ascending).Any(o => o.Description == "Broken"));
             }

@@ -111,6 +111,9 @@ namespace Belbedor.Tests.Api
                 other.Unlock(8);
                 Assert.IsNull(other.GetLockInformation(8));
                 other.Lock(8);
+                // Locks taken for a call on several objects are given back when a later one is held.
+                MsTestHelper.AssertExceptionThrown<LockException>(() => mine.MoveMultiple(new List<int> { 9, 8 }, 1));
+                Assert.IsNull(other.GetLockInformation(9));
             }
         }
 

@@ -73,14 +73,18 @@ namespace Belbedor.Tests.Api
         {
             using (var library = new SampleLibrary())
             {
+                library.AddAuthor();
                 var reviews = WithReview(library).GetServiceInstance<ReviewService>();
 
-                MsTestHelper.AssertExceptionThrown<ValidationException>(() => reviews.Create(NewReview(5)));
+                Assert.IsNull(MsTestHelper.AssertExceptionThrown<ValidationException>(() => reviews.Create(NewReview(5))).FieldName);
                 var created = reviews.Create(NewReview());
                 Assert.AreEqual(Belbedor.API.Dto.Reviewer.ReviewStatus.Pending, reviews.Get(created.ReviewId).Status);
                 var changed = reviews.Get(created.ReviewId);
                 changed.MinMandatoryUsers = 0;
+                changed.Assignments = null;
                 Assert.AreEqual(0, reviews.Update(changed).MinMandatoryUsers);
+                changed.AuthorizedEditors.Add(new BasicUser { Id = 50, Name = "anna" });
+                CollectionAssert.AreEquivalent(new[] { 3, 50 }, reviews.Update(changed).AuthorizedEditors.Select(u => u.Id).ToList());
                 Assert.IsTrue(reviews.Delete(created.ReviewId));
                 Assert.AreEqual(0, reviews.Get(created.ReviewId).ReviewId);
             }

@@ -29,6 +29,7 @@ namespace Belbedor.Tests.Api
                 Assert.IsTrue(permissions.CheckObjectCreatePermissions(2, ObjectCreatePermission.TopicCreate));
                 Assert.IsTrue(permissions.TestPermissions(Permission.Read | Permission.Write, Permission.Read));
                 Assert.IsFalse(permissions.TestObjectCreatePermissions(ObjectCreatePermission.TopicCreate, ObjectCreatePermission.TopicCreateTemplate));
+                Assert.AreEqual(Permission.All, library.LoggedIn().GetServiceInstance<Permissions>().GetPermissionsForFolder(2));
             }
         }
 
@@ -41,8 +42,18 @@ namespace Belbedor.Tests.Api
                 var context = library.LoggedInAs("anna");
                 var topics = context.GetServiceInstance<Belbedor.API.Services.Topic>();
 
-                library.LoggedIn().GetServiceInstance<ObjectCommon>().ChangeReleaseState(9, 7);
+                var admin = library.LoggedIn();
+                var released = admin.GetServiceInstance<Belbedor.API.Services.File>().Create(new Belbedor.API.Dto.File { Description = "Logo", FolderId = 2, ReleaseStateId = 7 });
+                admin.GetServiceInstance<ObjectCommon>().Unlock(released.ObjectId);
+                var topic = admin.GetServiceInstance<Belbedor.API.Services.Topic>().Get(9);
+                topic.PrintHeading = "Configure";
+                admin.GetServiceInstance<Belbedor.API.Services.Topic>().Update(topic);
+                admin.GetServiceInstance<ObjectCommon>().ChangeReleaseState(9, 7);
                 MsTestHelper.AssertExceptionThrown<PermissionsException>(() => topics.Get(9));
+                int modified = admin.GetServiceInstance<ObjectCommon>().GetHistory(9, false)[0].ModifiedId;
+                MsTestHelper.AssertExceptionThrown<PermissionsException>(() => context.GetServiceInstance<ObjectCommon>().GetXmlFromHistory(9, modified));
+                released.ReleaseStateId = 4;
+                MsTestHelper.AssertExceptionThrown<PermissionsException>(() => context.GetServiceInstance<Belbedor.API.Services.File>().Update(released));
                 MsTestHelper.AssertExceptionThrown<ObjectCreatePermissionsException>(() => context.GetServiceInstance<Belbedor.API.Services.Book>().Create(new Belbedor.API.Dto.Book { Description = "Guide", FolderId = 2 }));
                 Assert.AreEqual("Notes", topics.Create(new Belbedor.API.Dto.Topic { Description = "Notes", FolderId = 2, ReleaseStateId = 4 }).Description);
                 MsTestHelper.AssertExceptionThrown<AuthenticationException>(() => context.GetServiceInstance<Belbedor.API.Services.UserAccount>().CreateUser(new Belbedor.API.Dto.UserAccount { Name = "bob" }));
@@ -71,6 +82,7 @@ namespace Belbedor.Tests.Api
 
                 CollectionAssert.AreEqual(new[] { "Draft", "Review", "Editorial", "Released" }, states.GetAll().Select(s => s.Name).ToList());
                 MsTestHelper.AssertExceptionThrown<IdentifierException>(() => states.Get(8));
+                Assert.AreEqual(System.Guid.Empty, states.GetGuidForId(Belbedor.API.Dto.Constants.NoReleaseStateId));
             }
         }
 

@@ -13,6 +13,7 @@ using System.Text.RegularExpressions;
 using Belbedor.API.Configuration;
 using Belbedor.API.Security;
 using Belbedor.API.Server;
+using Belbedor.Framework.TestHelpers;
 using Microsoft.VisualStudio.TestTools.UnitTesting;
 
 namespace Belbedor.Tests.Api
@@ -77,6 +78,8 @@ namespace Belbedor.Tests.Api
                         OperationContext.Current.OutgoingMessageHeaders.To = new Uri("net.tcp://127.0.0.1:" + port + "/Authentication");
                         Assert.AreEqual(Belbedor.API.Dto.LoginResult.FailureDatabaseNotFound, channel.ApiLogin("admin", "admin", null).Result);
                     }
+                    // A failing operation's exception details stay on the server (here: a domain that Mono cannot look up).
+                    MsTestHelper.AssertExceptionThrown<FaultException>(() => channel.LoginWithRemoteActiveDirectory("Sample", @"CORP\anna", "anna"));
                     ((IClientChannel)channel).Close();
                 }
                 finally
@@ -92,23 +95,41 @@ namespace Belbedor.Tests.Api
             using (var library = new SampleLibrary())
             {
                 string path = WriteConfiguration(library, 8799);
+                System.IO.File.WriteAllText(path, System.IO.File.ReadAllText(path)
+                    .Replace("<Endpoint Type=\"JSON\" Enabled=\"true\" />", "<Endpoint Type=\"JSON\" Enabled=\"true\" Secure=\"true\" />")
+                    .Replace("</Libraries>", "<Library Alias=\"Closed\" Type=\"Jet\" Path=\"closed.xml\"></Library><Library Alias=\"Last\" Type=\"Jet\" Path=\"last.xml\" /></Libraries>"));
                 var configuration = new APIServerConfiguration(path);
 
                 Assert.AreEqual(TokenKey, configuration.TokenEncryptionKey);
                 Assert.AreEqual(new Uri("http://127.0.0.1:8799/"), configuration.HttpBaseAddress);
                 Assert.IsTrue(configuration.Endpoints[APIServerEndpointType.Json].IsEnabled);
+                Assert.IsTrue(configuration.Endpoints[APIServerEndpointType.Json].IsSecure);
+                CollectionAssert.AreEqual(new[] { "Sample", "Closed", "Last" }, configuration.Libraries.Aliases);
                 Assert.IsFalse(configuration.Endpoints[APIServerEndpointType.Tcp].IsEnabled);
                 Assert.AreEqual(library.FilePath, ((JetLibraryConfiguration)configuration.Libraries["Sample"]).Path);
                 Assert.AreEqual(3, configuration.UserAccessLimiter.MaxFailedAttempts);
 
                 configuration.Endpoints[APIServerEndpointType.Tcp].IsEnabled = true;
+                configuration.Endpoints[APIServerEndpointType.Json].IsSecure = false;
+                LibraryConfigurationBase closed = configuration.Libraries["Closed"];
+                configuration.Libraries.Clear();
+                closed.Alias = "Renamed";
                 configuration.Libraries.Add(new JetLibraryConfiguration("Second", "second.xml"));
                 configuration.Save(path);
                 var reloaded = new APIServerConfiguration(path);
 
                 Assert.IsTrue(reloaded.Endpoints[APIServerEndpointType.Tcp].IsEnabled);
-                Assert.AreEqual(2, reloaded.Libraries.Count);
+                Assert.IsFalse(reloaded.Endpoints[APIServerEndpointType.Json].IsSecure);
+                Assert.AreEqual(1, reloaded.Libraries.Count);
                 Assert.AreEqual(3, reloaded.UserAccessLimiter.MaxFailedAttempts);
+
+                // A Logging element inside a larger document leaves the reader on what follows it.
+                var reader = System.Xml.XmlReader.Create(new StringReader("<Config><Logging><TraceLog Level=\"Info\" /> <FileLog Level=\"Debug\" /> </Logging><After /></Config>"));
+                reader.ReadToDescendant("Logging");
+                var logging = new LoggingConfiguration();
+                logging.ReadXml(reader);
+                Assert.AreEqual(LogLevel.Debug, logging.FileLogLevel);
+                Assert.AreEqual("After", reader.LocalName);
             }
         }
 
@@ -163,7 +184,7 @@ namespace Belbedor.Tests.Api
                         StringAssert.Contains(post("Authentication/json/Login", "{\"libraryAlias\":\"Sample\",\"username\":\"admin\",\"password\":\"wrong\"}", null).Content.ReadAsStringAsync().Result, "\"Result\":" + (int)Belbedor.API.Dto.LoginResult.FailureIncorrectUsernameOrPassword + ",");
 
                         var withCookie = new HttpRequestMessage(HttpMethod.Post, baseAddress + "Library/json/GetInformation") { Content = new StringContent("{}", Encoding.UTF8, "application/json") };
-                        withCookie.Headers.Add("Cookie", cookie);
+                        withCookie.Headers.Add("Cookie", "old" + cookie.Replace(token, "expired") + "; " + cookie);
                         StringAssert.Contains(client.SendAsync(withCookie).Result.Content.ReadAsStringAsync().Result, "\"Title\":\"Sample library\"");
                         StringAssert.Contains(post("Folder/json/Create", "{\"parentFolderId\":2,\"name\":\"Guides\"}", token).Content.ReadAsStringAsync().Result, "\"Name\":\"Guides\",\"ParentFolderId\":2");
                         StringAssert.Contains(post("Folder/json/GetChildren", "{\"parentFolderId\":2}", token).Content.ReadAsStringAsync().Result, "\"Name\":\"Guides\"");

@@ -101,7 +101,8 @@ namespace Belbedor.Tests.Framework
 
             Assert.AreEqual("<Root><First /><Second Count=\"3\" /><Third /></Root>", doc.OuterXml);
             Assert.AreEqual(3, XmlUtil.GetAttributeValue<int>("Count", inserted));
-            Assert.AreEqual("<root><a b=\"x\" c=\"y\" /></root>", XmlUtil.NormaliseXmlText("<Root><A C=\"Y\" B=\"X\"/></Root>"));
+            Assert.AreEqual("<root><a B=\"X\" C=\"Y\" /></root>", XmlUtil.NormaliseXmlText("<Root><A C=\"Y\" B=\"X\"/></Root>"));
+            Assert.AreEqual("<root><a b=\"x\" c=\"y\" /></root>", XmlUtil.NormaliseXmlText("<Root><A C=\"Y\" B=\"X\"/></Root>", XmlUtil.NormaliseOptions.All));
         }
 
         [TestMethod]
@@ -173,6 +174,7 @@ namespace Belbedor.Tests.Framework
         }
 
         [TestMethod]
+        [Timeout(20000)]
         public void TestingThreadRunsQueuedActionsOnItsThread()
         {
             var thread = new TestingThread();
@@ -180,7 +182,12 @@ namespace Belbedor.Tests.Framework
             thread.AddAction(action);
             thread.Start();
             thread.WaitForActions();
+            var failing = new TestThreadAction((TestThreadActionDelegate)(() => { throw new InvalidOperationException("failed"); }));
+            thread.AddAction(failing);
+            thread.WaitForActions();
             thread.Abort();
+
+            Assert.IsInstanceOfType(failing.Exception, typeof(InvalidOperationException));
 
             Assert.IsTrue(action.IsComplete);
             Assert.AreNotEqual(System.Threading.Thread.CurrentThread.ManagedThreadId, action.Result);

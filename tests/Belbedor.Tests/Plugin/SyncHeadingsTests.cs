@@ -111,6 +111,43 @@ namespace Belbedor.Tests.Plugin
         }
 
         [TestMethod]
+        public void AFailedSyncIsShownAndTheDialogStaysUsable()
+        {
+            using (var library = new SampleLibrary())
+            {
+                var args = Click(library, 8);
+                args.LibraryName = null;
+                using (var form = new SyncHeadingsForm(args, new Config()))
+                {
+                    form.Show();
+                    Application.DoEvents();
+                    string shown = null;
+                    var closeMessage = new Timer { Interval = 100 };
+                    closeMessage.Tick += (sender, e) =>
+                    {
+                        foreach (Form open in Application.OpenForms.Cast<Form>().Where(f => f != form).ToList())
+                        {
+                            shown = open.Text;
+                            open.Close();
+                        }
+                    };
+                    closeMessage.Start();
+                    Field<Button>(form, "btnSync").PerformClick();
+                    for (int i = 0; i < 500 && shown == null; i++)
+                    {
+                        Application.DoEvents();
+                        System.Threading.Thread.Sleep(10);
+                    }
+                    closeMessage.Stop();
+
+                    Assert.AreEqual(Field<string>(form, "errorDialogTitle"), shown);
+                    Assert.IsTrue(Field<Button>(form, "btnSync").Enabled);
+                    Assert.AreEqual(DialogResult.None, form.DialogResult);
+                }
+            }
+        }
+
+        [TestMethod]
         public void SaveSettingsKeepsTheCheckBoxesForTheNextDialog()
         {
             using (var library = new SampleLibrary())

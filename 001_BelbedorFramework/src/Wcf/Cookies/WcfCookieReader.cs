@@ -1,5 +1,6 @@
 using System.ServiceModel;
 using System.ServiceModel.Channels;
+using System.Text.RegularExpressions;
 
 namespace Belbedor.Framework.Wcf.Cookies
 {
@@ -71,8 +72,8 @@ namespace Belbedor.Framework.Wcf.Cookies
         }
 
         /// <summary>
-        /// Example: "a=1; UAC=xyz; b=2" with name "UAC" gives "xyz". A name that is only the tail
-        /// of a longer cookie name also matches, because of the plain substring search.
+        /// Example: "a=1; UAC=xyz; b=2" with name "UAC" gives "xyz". The name must start the header
+        /// or follow a ';' or a space, so "XUAC=abc" is not taken for "UAC".
         /// </summary>
         private string GetCookieValue(string cookiesValue, string cookieName)
         {
@@ -82,7 +83,8 @@ namespace Belbedor.Framework.Wcf.Cookies
             if (!cookiesValue.Contains(cookieName + "="))
                 return null;
 
-            var cookieStart = cookiesValue.IndexOf(cookieName + "=") + cookieName.Length + 1;
+            var match = Regex.Match(cookiesValue, "(?<=^|[; ])" + Regex.Escape(cookieName) + "=");
+            var cookieStart = match.Success ? match.Index + match.Length : 0;
             if (cookieStart <= 0)
                 return null;
 

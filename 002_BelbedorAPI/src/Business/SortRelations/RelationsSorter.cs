@@ -68,16 +68,22 @@ namespace Belbedor.API.Business.SortRelations
             }
 
             // The collection is rebuilt in place: each top-level item is followed directly by its
-            // sorted variants.
+            // sorted variants, each variant by its own.
             relations.Clear();
             foreach (Relation relation in parentRelations)
+            {
+                AddWithVariants(relation);
+            }
+
+            // A variant's own variants follow it in turn, so a variant of a variant is kept too.
+            void AddWithVariants(Relation relation)
             {
                 relations.Add(relation);
                 if (variantRelationsToParents.ContainsKey(relation.ObjectID))//relation is parent whose variants follows
                 {
                     foreach (var variant in variantRelationsToParents[relation.ObjectID])
                     {
-                        relations.Add(variant);
+                        AddWithVariants(variant);
                     }
                 }
             }

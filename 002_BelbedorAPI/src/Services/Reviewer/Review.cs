@@ -87,7 +87,7 @@ namespace Belbedor.API.Services.Reviewer
 			var dictionary = reviewParticipants.ActiveReviewsByUserId();
 			dictionary.TryGetValue(userID, out returnList);
 			
-			return returnList;
+			return returnList ?? new List<int>();
 		}
 
 		/// <summary>
@@ -253,7 +253,7 @@ namespace Belbedor.API.Services.Reviewer
 				currentReview.MinMandatoryUsers != reviewDto.MinMandatoryUsers ||
 				currentReview.FinishOnMandatory != reviewDto.FinishOnMandatory;
 
-			bool areAssignmentsDifferent = !reviewDto.Assignments.SequenceEqual( currentReview.Assignments,
+			bool areAssignmentsDifferent = reviewDto.Assignments != null && !reviewDto.Assignments.SequenceEqual( currentReview.Assignments,
 				new BasicAssignmentComparer() );
 
 			bool areEditorsDifferent = !reviewDto.AuthorizedEditors.SequenceEqual( currentReview.AuthorizedEditors,
@@ -677,8 +677,8 @@ namespace Belbedor.API.Services.Reviewer
 			var authorizedEditorsToAdd = new ReviewParticipants( Library );
 			CreateParticipants( authorizedEditorsToAdd, authorizedEditors, coreReview.ReviewId, ReviewParticipantType.editor );
 
-			// create the review dto and return it
-			return ReviewerCore.GetReviewDto( coreReview, reviewAssignments, mandatoryReviewersToAdd, optionalParticipantsToAdd, authorizedEditorsToAdd );
+			// return the review with the participants it kept and the ones just added
+			return Get( coreReview.ReviewId );
 		}
 
 		private void CreateReviewAssignments( ReviewAssignments reviewAssignments, Dto.Reviewer.Review review,

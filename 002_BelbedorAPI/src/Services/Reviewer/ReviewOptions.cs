@@ -113,6 +113,13 @@ namespace Belbedor.API.Services.Reviewer
             {
                 throw new Exception("Failed to get user picture: " + ex.Message);
             }
+            finally
+            {
+                if (new_library.IsLibraryOpen)
+                {
+                    new_library.CloseLibrary(true, true);
+                }
+            }
         }
 
         public void Create(Dto.Reviewer.ReviewOptions reviewOptions)

@@ -123,10 +123,9 @@ namespace Belbedor.Framework.Util
         /// </summary>
         public static XmlNode GetNextSiblingWithName(XmlNode node, string name)
         {
-            for (XmlNode next = node; next.NextSibling != null; next = next)
+            for (XmlNode next = node.NextSibling; next != null; next = next.NextSibling)
             {
-                next = next.NextSibling;
-                if (next == null || next.Name == name)
+                if (next.Name == name)
                     return next;
             }
 
@@ -312,10 +311,10 @@ namespace Belbedor.Framework.Util
         /// </summary>
         public static void NormaliseDocument(XmlDocument doc, NormaliseOptions options)
         {
-            bool ln = true;
-            bool la = (options & NormaliseOptions.LowercaseAttributeNames) == NormaliseOptions.LowercaseAttributeNames;
-            bool lv = (options & NormaliseOptions.LowercaseAttributeValues) == NormaliseOptions.LowercaseAttributeValues;
-            bool ra = (options & NormaliseOptions.ReorderAttributes) == NormaliseOptions.ReorderAttributes;
+            bool lowercaseElementNames = true;
+            bool lowercaseAttributeNames = (options & NormaliseOptions.LowercaseAttributeNames) == NormaliseOptions.LowercaseAttributeNames;
+            bool lowercaseAttributeValues = (options & NormaliseOptions.LowercaseAttributeValues) == NormaliseOptions.LowercaseAttributeValues;
+            bool reorderAttributes = (options & NormaliseOptions.ReorderAttributes) == NormaliseOptions.ReorderAttributes;
 
             XmlNodeList nodes = doc.DocumentElement.SelectNodes("//*");
 
@@ -332,10 +331,10 @@ namespace Belbedor.Framework.Util
                 if (node == null)
                     break;
 
-                if (ln)
+                if (lowercaseElementNames)
                     RenameNode(ref node, node.Name.ToLower());
 
-                if (ra)
+                if (reorderAttributes)
                 {
                     SortedList<string, XmlAttribute> sorted = new SortedList<string, XmlAttribute>();
 
@@ -346,8 +345,8 @@ namespace Belbedor.Framework.Util
 
                     foreach (KeyValuePair<string, XmlAttribute> kvp in sorted)
                     {
-                        string name = la ? kvp.Value.Name.ToLower() : kvp.Value.Name;
-                        string value = lv ? kvp.Value.Value.ToLower() : kvp.Value.Value;
+                        string name = lowercaseAttributeNames ? kvp.Value.Name.ToLower() : kvp.Value.Name;
+                        string value = lowercaseAttributeValues ? kvp.Value.Value.ToLower() : kvp.Value.Value;
                         SetAttributeValue(name, value, node);
                     }
                 }
@@ -359,9 +358,9 @@ namespace Belbedor.Framework.Util
 
                     foreach (XmlAttribute att in attributes)
                     {
-                        if (lv)
+                        if (lowercaseAttributeValues)
                             att.Value = att.Value.ToLower();
-                        if (la)
+                        if (lowercaseAttributeNames)
                             RenameAttribute(att.Name.ToLower(), att.Name, node);
                     }
                 }

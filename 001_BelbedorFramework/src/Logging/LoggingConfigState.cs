@@ -1,9 +1,3 @@
-using log4net;
-using log4net.Appender;
-using log4net.Core;
-using log4net.Layout;
-using log4net.Repository.Hierarchy;
-
 namespace Belbedor.Framework.Logging
 {
     /// <summary>

@@ -1,5 +1,3 @@
-using System.Security.Cryptography;
-
 namespace Belbedor.Framework.Util
 {
     /// <summary>

@@ -52,10 +52,10 @@ namespace Belbedor.Framework.Logging
 			_loggingDate = System.DateTime.Today;
 
 			// List of message to log after logging is set up
-			List<LogEntry> _messagesToLog = new List<LogEntry>();
+			List<LogEntry> messagesToLog = new List<LogEntry>();
 
 			// try reading logging config from file
-			if (ReadConfigFromFile(ref _messagesToLog))
+			if (ReadConfigFromFile(ref messagesToLog))
 			{
 				ConfigState = LoggingConfigState.File;
 			}
@@ -68,10 +68,10 @@ namespace Belbedor.Framework.Logging
 			}
 
 			// perform 'generic' logging setup
-			Setup(ref _messagesToLog);
+			Setup(ref messagesToLog);
 
 			// log stored messages
-			foreach (var message in _messagesToLog)
+			foreach (var message in messagesToLog)
 			{
 				_logger.Log(message);
 			}
@@ -110,13 +110,13 @@ namespace Belbedor.Framework.Logging
 			_loggers = new Dictionary<System.Type, Logger>();
 
 			// list of message to log after logging is set up
-			List<LogEntry> _messagesToLog = new List<LogEntry>();
+			List<LogEntry> messagesToLog = new List<LogEntry>();
 
 			// perform 'generic' logging setup
-			Setup(ref _messagesToLog);
+			Setup(ref messagesToLog);
 
 			// log stored messages
-			foreach (var message in _messagesToLog)
+			foreach (var message in messagesToLog)
 			{
 				_logger.Log(message);
 			}
@@ -140,8 +140,8 @@ namespace Belbedor.Framework.Logging
 		}
 
 		/// <summary>
-		/// Must be called by the host; nothing shown calls it. With Daily roll mode it reconfigures
-		/// log4net on the first call after midnight, so the file name picks up the new date.
+		/// Every Logger call runs it first. With Daily roll mode it reconfigures log4net on the
+		/// first call after midnight, so the file name picks up the new date.
 		/// </summary>
 		public static void RollLog()
 		{

@@ -126,7 +126,6 @@ namespace Belbedor.Framework.Util
         /// </summary>
         public static byte[] GZipString(string source)
         {
-            StringReader reader = new StringReader(source);
             MemoryStream memStream  = new MemoryStream();
 
             System.IO.Compression.GZipStream gZip = new System.IO.Compression.GZipStream(memStream, System.IO.Compression.CompressionMode.Compress);

@@ -68,8 +68,8 @@ namespace Belbedor.Framework.Util
 
             // The smaller ratio wins so both sides fit: 800x400 into 200x200 gives ratios 0.25 and
             // 0.5, so 200x100.
-            float horisontalRatio = (float)size.Width / (float)sourceWidth;
-            float verticalRatio = (float)size.Height / (float)sourceHeight;
+            float horisontalRatio = (float)size.Width / sourceWidth;
+            float verticalRatio = (float)size.Height / sourceHeight;
 
 
             //The ratio used to calculate the new dimensions

@@ -1,12 +1,8 @@
-using System;
-using System.Collections.Generic;
-using System.Runtime.Serialization;
-
 namespace Belbedor.API.Dto
 {
     using System;
-using System.Collections.Generic;
-using System.Runtime.Serialization;
+    using System.Collections.Generic;
+    using System.Runtime.Serialization;
 
     /// <summary>
     /// Data transfer object for a file object, split into settings for print, help and web output;

@@ -1,24 +1,11 @@
-using System;
-using System.Linq;
-
-using System.ServiceModel;
-
-using Belbedor.API.Dto;
-using Belbedor.API.Server;
-using Belbedor.API.Exceptions;
-using Belbedor.API.Business;
-
-using Belbedor.Framework.Logging;
-
-using BelbeDor;
 namespace Belbedor.API.Services
 {
-using System;
-using System.Linq;
+    using System;
+    using System.Linq;
 
-using System.ServiceModel;
+    using System.ServiceModel;
 
-using Belbedor.API.Dto;
+    using Belbedor.API.Dto;
     using Belbedor.API.Server;
     using Belbedor.API.Exceptions;
     using Belbedor.API.Business;

@@ -1,18 +1,7 @@
-using System;
-using System.ServiceModel;
-using Belbedor.API.Server;
-using Belbedor.API.Exceptions;
-using Dto = Belbedor.API.Dto;
-
-using Belbedor.Framework.Logging;
-using BelbeDor.Localize;
-using System.Collections.Generic;
-using Belbedor.API.Factories;
-
 namespace Belbedor.API.Services
 {
     using System;
-using System.ServiceModel;
+    using System.ServiceModel;
     using Belbedor.API.Server;
     using Belbedor.API.Exceptions;
     using Dto = Belbedor.API.Dto;

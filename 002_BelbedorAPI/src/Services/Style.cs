@@ -1,22 +1,9 @@
-using System;
-using System.Linq;
-using System.ServiceModel;
-using System.Text;
-
-using Belbedor.API.Dto;
-using Belbedor.API.Server;
-using Belbedor.API.Exceptions;
-
-using Belbedor.Framework.Logging;
-
-using BelbeDor;
-
 namespace Belbedor.API.Services
 {
     using System;
-using System.Linq;
-using System.ServiceModel;
-using System.Text;
+    using System.Linq;
+    using System.ServiceModel;
+    using System.Text;
 
     using Belbedor.API.Dto;
     using Belbedor.API.Server;

@@ -7,7 +7,7 @@ namespace Belbedor.API.Exceptions
     /// The namespace is part of the wire contract; changing it breaks clients that use the old
     /// contract.
     /// </summary>
-    [DataContract(Namespace = "http://belbedor.api/data")]
+    [DataContract(Namespace = Constants.FaultDataNamespace)]
     public class IdentifierFaultDetail
     {
         /// <summary>

@@ -31,7 +31,7 @@ namespace Belbedor.API.Exceptions
     /// The detail type has no members; the fault conveys meaning only through its type under this
     /// contract namespace.
     /// </summary>
-    [DataContract(Namespace = "http://belbedor.api/data")]
+    [DataContract(Namespace = Constants.FaultDataNamespace)]
     public class LicensesExhaustedDetail
     {
         public LicensesExhaustedDetail()

@@ -84,7 +84,7 @@ namespace Belbedor.API.Exceptions
   /// The namespace is part of the wire contract; changing it breaks clients that deserialize this
   /// fault.
   /// </summary>
-  [DataContract(Namespace = "http://belbedor.api/data")]
+  [DataContract(Namespace = Constants.FaultDataNamespace)]
   public class PermissionsFaultDetail
   {
     #region Constructors

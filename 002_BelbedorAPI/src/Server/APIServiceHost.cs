@@ -5,6 +5,7 @@ using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Description;
 using System.ServiceModel.Web;
+using Belbedor.API.Security;
 using Belbedor.API.Services;
 using Belbedor.Framework.Logging;
 using Belbedor.Framework.Wcf;
@@ -50,7 +51,7 @@ namespace Belbedor.API.Server
                         }
                         soapBinding.Name = "SOAP";
                         soapBinding.AllowCookies = true;
-                        soapBinding.Namespace = "http://belbedor.api";
+                        soapBinding.Namespace = Constants.ServiceNamespace;
                         soapBinding.MaxReceivedMessageSize = 1024 * 1024 * 1024; // 1 GB
                         ServiceEndpoint soapEndpoint = AddServiceEndpoint(serviceAttribute.Contract, soapBinding, "soap");
                         soapEndpoint.Behaviors.Add(new CustomFaultErrorBehavior());
@@ -60,7 +61,7 @@ namespace Belbedor.API.Server
                     if (configuration.Endpoints[APIServerEndpointType.Json].IsEnabled)
                     {
                         bool useSecureHttps = configuration.Endpoints[APIServerEndpointType.Json].IsSecure;
-                        HttpTransportBindingElement httpTransport = useSecureHttps ? (HttpTransportBindingElement) new HttpsTransportBindingElement() : new HttpTransportBindingElement();
+                        HttpTransportBindingElement httpTransport = useSecureHttps ? new HttpsTransportBindingElement() : new HttpTransportBindingElement();
                         httpTransport.ManualAddressing = true;
                         httpTransport.MaxReceivedMessageSize = 1024*1024*1024; // 1 GB
 
@@ -78,11 +79,9 @@ namespace Belbedor.API.Server
                         jsonBehavior.DefaultOutgoingResponseFormat = WebMessageFormat.Json;
                         jsonEndpoint.Behaviors.Add(jsonBehavior);
                         jsonEndpoint.Behaviors.Add(new WrappedJsonRequestBehavior());
-                        var jsonFaultBehavior = new CustomJsonErrorBehavior();
-                        jsonEndpoint.Behaviors.Add(jsonFaultBehavior);
+                        jsonEndpoint.Behaviors.Add(new CustomJsonErrorBehavior());
                         // Add support for cross-domain access to this JSON endpoint.
-                        var authheader = new CrossDomainAjaxRequestBehavior("belbedorapiauth");
-                        jsonEndpoint.Behaviors.Add(authheader);
+                        jsonEndpoint.Behaviors.Add(new CrossDomainAjaxRequestBehavior(WcfUserCredentialsProvider.TokenName));
 
                         _logger.InfoFormat("Creating JSON service endpoint at address: \"{0}\"", jsonEndpoint.ListenUri);
                     }
@@ -92,7 +91,7 @@ namespace Belbedor.API.Server
                         WebHttpBinding aspNetAjaxBinding = new WebHttpBinding();
                         aspNetAjaxBinding.Name = "ASPAjax";
                         aspNetAjaxBinding.AllowCookies = true;
-                        aspNetAjaxBinding.Namespace = "http://belbedor.api";
+                        aspNetAjaxBinding.Namespace = Constants.ServiceNamespace;
                         ServiceEndpoint aspNetAjaxEndpoint = AddServiceEndpoint(serviceAttribute.Contract, aspNetAjaxBinding, "aspajax");
                         aspNetAjaxEndpoint.Behaviors.Add(new WebScriptEnablingBehavior());
                         _logger.InfoFormat("Creating ASP.Net Ajax service endpoint at address: \"{0}\".", aspNetAjaxEndpoint.ListenUri);
@@ -119,7 +118,7 @@ namespace Belbedor.API.Server
                 {
                     NetTcpBinding netTcpBinding = new NetTcpBinding();
                     netTcpBinding.Name = "NetTcp";
-                    netTcpBinding.Namespace = "http://belbedor.api";
+                    netTcpBinding.Namespace = Constants.ServiceNamespace;
                     netTcpBinding.ReaderQuotas.MaxArrayLength = Int32.MaxValue;
                     netTcpBinding.MaxReceivedMessageSize = 1024 * 1024 * 1024; // 1 GB
                     netTcpBinding.MaxConnections = 1000;
@@ -146,7 +145,7 @@ namespace Belbedor.API.Server
                 debug.IncludeExceptionDetailInFaults = false;
             }
             // Set default namespace.
-            Description.Namespace = "http://belbedor.api";
+            Description.Namespace = Constants.ServiceNamespace;
         }
 
         private static APIServiceAttribute GetApiServiceAttribute(ServiceBase serviceInstance)

@@ -44,9 +44,9 @@ namespace Belbedor.API.Business.SortRelations
                 case RelationSortField.ReleaseStateName:
                     string xState = string.Empty;
                     string yState = string.Empty;
-                    if(y.StateID != 0)
+                    if (y.StateID != Constants.NoReleaseStateId)
                         yState = y.Library.ReleaseStates[y.StateID].State;
-                    if (x.StateID != 0)
+                    if (x.StateID != Constants.NoReleaseStateId)
                         xState = x.Library.ReleaseStates[x.StateID].State;
                     return xState.CompareTo(yState);
                 case RelationSortField.StructureIsValid:

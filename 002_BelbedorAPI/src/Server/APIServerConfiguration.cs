@@ -162,9 +162,8 @@ namespace Belbedor.API.Server
             var tcpAddress = XmlUtil.GetAttributeValue<string>(XmlAttributeNames.BaseAddressTCP, endpointsNode);
             TcpBaseAddress = string.IsNullOrEmpty(tcpAddress) ? null : new Uri(tcpAddress);
 
-            string endpointTypestring;
+            string endpointTypeString;
             XmlNode endpointNode;
-            XmlNode baseAddressNode;
             bool isEnabled;
             bool isSecure;
 
@@ -172,8 +171,8 @@ namespace Belbedor.API.Server
             // Endpoints element makes endpointsNode null, and this call throws.
             foreach (APIServerEndpointType endpointType in Endpoints.Keys)
             {
-                endpointTypestring = GetEndpointTypeString(endpointType);
-                endpointNode = endpointsNode.SelectSingleNode(string.Format("{0}[@{1}=\"{2}\"]", XmlElementNames.Endpoint, XmlAttributeNames.Type, endpointTypestring));
+                endpointTypeString = GetEndpointTypeString(endpointType);
+                endpointNode = endpointsNode.SelectSingleNode(string.Format("{0}[@{1}=\"{2}\"]", XmlElementNames.Endpoint, XmlAttributeNames.Type, endpointTypeString));
 
                 isEnabled = XmlUtil.GetAttributeValue<bool>(XmlAttributeNames.Enabled, endpointNode);
                 Endpoints[endpointType].IsEnabled = isEnabled;
@@ -264,12 +263,12 @@ namespace Belbedor.API.Server
                 XmlUtil.SetAttributeValue(XmlAttributeNames.BaseAddressTCP, TcpBaseAddress.ToString(), endpointsNode);
             }
 
-            string endpointTypestring;
+            string endpointTypeString;
             XmlNode endpointNode;
             foreach (APIServerEndpointType endpointType in Endpoints.Keys)
             {
-                endpointTypestring = GetEndpointTypeString(endpointType);
-                endpointNode = endpointsNode.SelectSingleNode(string.Format("{0}[@{1}=\"{2}\"]", XmlElementNames.Endpoint, XmlAttributeNames.Type, endpointTypestring));
+                endpointTypeString = GetEndpointTypeString(endpointType);
+                endpointNode = endpointsNode.SelectSingleNode(string.Format("{0}[@{1}=\"{2}\"]", XmlElementNames.Endpoint, XmlAttributeNames.Type, endpointTypeString));
                 XmlUtil.SetAttributeValue(XmlAttributeNames.Enabled, Endpoints[endpointType].IsEnabled, endpointNode);
                 // Secure is written when true, or when the file already has it, so a
                 // Secure="true" there is cleared to false.

@@ -115,12 +115,12 @@ namespace Belbedor.API.Services
             try
             {
                 List<Belbedor.API.Dto.Variable> variables = new List<Belbedor.API.Dto.Variable>();
-                BelbeDor.Variables _variables = new BelbeDor.Variables(this.Library);
-                _variables.LoadVariablesExcludeSys(false);
+                BelbeDor.Variables coreVariables = new BelbeDor.Variables(this.Library);
+                coreVariables.LoadVariablesExcludeSys(false);
 
-                foreach (BelbeDor.Variable _variable in _variables.Values)
+                foreach (BelbeDor.Variable coreVariable in coreVariables.Values)
                 {
-                    variables.Add(DtoFactory.CreateVariable(_variable));
+                    variables.Add(DtoFactory.CreateVariable(coreVariable));
                 }
                 return variables;
             }
@@ -143,13 +143,13 @@ namespace Belbedor.API.Services
                 if (variants == null)
                 {
                     variants = new List<Belbedor.API.Dto.Variable>();
-                    BelbeDor.Variables _variants = BelbeDor.Variables.VariantVariablesCached(this.Library);
+                    BelbeDor.Variables coreVariants = BelbeDor.Variables.VariantVariablesCached(this.Library);
 
-                    foreach (BelbeDor.Variable _variable in _variants.Values)
+                    foreach (BelbeDor.Variable coreVariable in coreVariants.Values)
                     {
-                        variants.Add(DtoFactory.CreateVariable(_variable));
+                        variants.Add(DtoFactory.CreateVariable(coreVariable));
                     }
-                    Cache.UserCache.SetValue(VARIANTS_ALL, typeof(Variable), (List<Belbedor.API.Dto.Variable>)variants);
+                    Cache.UserCache.SetValue(VARIANTS_ALL, typeof(Variable), variants);
                 }
                 return variants;
             }

@@ -249,7 +249,7 @@ namespace Belbedor.API.Services
 
         private Stream GetContentForOutput(BelbeDor.File file, Belbedor.API.Dto.OutputType output)
         {
-            string linkedLocation = String.Empty;
+            string linkedLocation;
             FileContentType fct = GetContentTypeForOutput(file, output, out linkedLocation);
 
             if (fct == FileContentType.Embedded)

@@ -809,7 +809,7 @@ namespace Belbedor.API.Services
                     {
                         var bookNewObject = newObject as BelbeDor.Book;
 						var bookTemplateObject = templateBaseObject as BelbeDor.Book;
-						bookNewObject.ContentsNodes.ObjectID = (int)newObject.ObjectID;
+						bookNewObject.ContentsNodes.ObjectID = newObject.ObjectID;
 						int i = 1;
 						foreach (BelbeDor.TreeNode currTreeNode in bookTemplateObject.ContentsNodes)
                         {

@@ -79,7 +79,7 @@ namespace Belbedor.API.Services.Reviewer
 		{
 			ValidateMethodCall();
 
-			var returnList = new List<int>();
+			List<int> returnList;
 
 			var reviewParticipants = new ReviewParticipants(Library);
 			reviewParticipants.Load();

@@ -150,9 +150,7 @@ namespace Belbedor.API.Services.Reviewer
             var reviewTocItemList = reviewTocItems.ResolveBookToc(reviewId);
             foreach (var reviewTocItem in reviewTocItemList)
             {
-                var dtoTocItem = new Dto.ReviewTocItem();
-                // The item created just above is replaced here; only the factory result is added.
-                dtoTocItem = Belbedor.API.Factories.ReviewerCore.ResolveBookTocDto(reviewTocItem);
+                var dtoTocItem = Belbedor.API.Factories.ReviewerCore.ResolveBookTocDto(reviewTocItem);
                 
                 tocItemList.Add(dtoTocItem);
             }

@@ -348,7 +348,7 @@ namespace Belbedor.Framework.ActiveDirectory
 			List<string> userGroups = new List<string>();
 			
 			//add primary group
-			string primaryGroup = AddPrimaryGroupID(primaryGroupIDValue, objectSIDValue, ldapDomain);
+			string primaryGroup = GetPrimaryGroupName(primaryGroupIDValue, objectSIDValue, ldapDomain);
 			
 			if (!string.IsNullOrEmpty(primaryGroup))
 				userGroups.Add(primaryGroup);
@@ -381,7 +381,7 @@ namespace Belbedor.Framework.ActiveDirectory
 			return strValue;
 		}
 		
-		private string AddPrimaryGroupID(PropertyValueCollection primaryGroupIDValue, PropertyValueCollection objectSIDValue, string ldapDomain)
+		private string GetPrimaryGroupName(PropertyValueCollection primaryGroupIDValue, PropertyValueCollection objectSIDValue, string ldapDomain)
 		{
 			if (primaryGroupIDValue == null || primaryGroupIDValue.Value == null)
 				return null;

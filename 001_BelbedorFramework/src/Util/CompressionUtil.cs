@@ -8,7 +8,7 @@ using ICSharpCode.SharpZipLib.Zip;
 namespace Belbedor.Framework.Util
 {
     /// <summary>
-    /// Various methods for file operations.
+    /// Zips files and folders, unzips archives and gzips strings.
     /// </summary>
     public static class CompressionUtil
     {

@@ -19,12 +19,12 @@ namespace PluginLogger
         /// </summary>
         public LoggerWrapper(string name, string nlogConfigFileName, string logFileName)
         {
-            if (string.IsNullOrEmpty(nlogConfigFileName))// set to defauly if no file name paramater
+            if (string.IsNullOrEmpty(nlogConfigFileName))// set to default if no file name parameter
             {
                 nlogConfigFileName = @"NLog.config";
             }
 
-            if (string.IsNullOrEmpty(logFileName))// set to defauly if no file name paramater
+            if (string.IsNullOrEmpty(logFileName))// set to default if no file name parameter
             {
                 logFileName = @"logfile_${shortdate}.log";
             }
@@ -35,15 +35,14 @@ namespace PluginLogger
             XmlLoggingConfiguration loggerConfig = new XmlLoggingConfiguration(assemblyConfigFile);
             //we need to set the file name dynamically as the layout renderer does not seem to work.
             FileTarget fileTarget = (FileTarget)loggerConfig.ConfiguredNamedTargets[0];
-            SimpleLayout configLayout = (SimpleLayout)fileTarget.FileName;
 
             //choose the log file name as the log file, change this to the name of config file if you always want the config file name to take precedence
-            SimpleLayout nLayout = new SimpleLayout();
+            SimpleLayout fileNameLayout = new SimpleLayout();
             string configPath = Path.GetDirectoryName(assemblyConfigFile);
             // Places the log next to the config file, e.g.
             // "C:\Plugins\syncheadings_${shortdate}.log" when the assembly sits in C:\Plugins.
-            nLayout.Text = Path.Combine(configPath, logFileName);
-            fileTarget.FileName = nLayout;
+            fileNameLayout.Text = Path.Combine(configPath, logFileName);
+            fileTarget.FileName = fileNameLayout;
 
             LogManager.Configuration = loggerConfig;
 

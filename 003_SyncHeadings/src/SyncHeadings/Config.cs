@@ -1,5 +1,3 @@
-using System.Linq.Expressions;
-
 using Belbedor.API.Configuration;
 
 using SyncHeadings.Properties;

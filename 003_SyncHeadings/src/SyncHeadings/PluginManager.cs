@@ -23,9 +23,7 @@ namespace SyncHeadings
         public PluginManager(AitApplicationProxy proxy)
         {
             config= new Config();
-            string NlogConfigFileName = config.NLogConfigFileName;
-            string logFileName = config.LogFileName;
-            logger = new LoggerWrapper(loggerName, NlogConfigFileName, logFileName);
+            logger = new LoggerWrapper(loggerName, config.NLogConfigFileName, config.LogFileName);
             pluginProxy = proxy;
 
             ContextMenuAddArgs objectContextMenu = new ContextMenuAddArgs();
